@@ -776,7 +776,7 @@ namespace OLTLauncher
 
 		private void ConfigForm()
 		{
-			frmConnSetup_WW frmCS= new frmConnSetup_WW();
+			frmConnSetup_FZ frmCS= new frmConnSetup_FZ();
 			frmCS.ShowDialog();
 			if (clsGlobalSetting.bRestart)
 			{
