@@ -1,5 +1,7 @@
 using System;
 using System.Configuration;
+using System.Configuration.Internal;
+using System.Reflection;
 
 namespace OLTLauncher
 {
@@ -15,6 +17,38 @@ namespace OLTLauncher
 		// The backup pair of each code: public main and public backup stand in for each other, and
 		// so do private main and private backup.
 		private static int[] iBackups = { 3, 4, 1, 2 };
+
+		// Mono's configuration system reads the exe configuration once and its RefreshSection does
+		// nothing, so what the dialogs save would not be read back before a restart; this one starts
+		// Mono's afresh on each RefreshSection, as .NET refreshes the section. .NET keeps its own.
+		private class clsRefreshingConfigSystem : IInternalConfigSystem
+		{
+			private IInternalConfigSystem configSystem;
+
+			public clsRefreshingConfigSystem(IInternalConfigSystem configSystemParam)
+			{
+				configSystem = configSystemParam;
+			}
+			public object GetSection(string szConfigKey)
+			{
+				return configSystem.GetSection(szConfigKey);
+			}
+			public void RefreshConfig(string szSectionName)
+			{
+				configSystem = (IInternalConfigSystem)Activator.CreateInstance(configSystem.GetType(), true);
+			}
+			public bool SupportsUserConfig
+			{
+				get { return configSystem.SupportsUserConfig; }
+			}
+		}
+
+		static clsGlobalSetting()
+		{
+			FieldInfo fieldConfigSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+			if(Type.GetType("Mono.Runtime") != null && fieldConfigSystem != null)
+				fieldConfigSystem.SetValue(null, new clsRefreshingConfigSystem((IInternalConfigSystem)fieldConfigSystem.GetValue(null)));
+		}
 
 		public static string SafeString(object objValue)
 		{
