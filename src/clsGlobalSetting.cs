@@ -23,11 +23,13 @@ namespace OLTLauncher
 		// Mono's afresh on each RefreshSection, as .NET refreshes the section. .NET keeps its own.
 		private class clsRefreshingConfigSystem : IInternalConfigSystem
 		{
+			private Type typeConfigSystem;
 			private IInternalConfigSystem configSystem;
 
-			public clsRefreshingConfigSystem(IInternalConfigSystem configSystemParam)
+			public clsRefreshingConfigSystem(Type typeConfigSystemParam)
 			{
-				configSystem = configSystemParam;
+				typeConfigSystem = typeConfigSystemParam;
+				RefreshConfig(null);
 			}
 			public object GetSection(string szConfigKey)
 			{
@@ -35,7 +37,7 @@ namespace OLTLauncher
 			}
 			public void RefreshConfig(string szSectionName)
 			{
-				configSystem = (IInternalConfigSystem)Activator.CreateInstance(configSystem.GetType(), true);
+				configSystem = (IInternalConfigSystem)Activator.CreateInstance(typeConfigSystem, true);
 			}
 			public bool SupportsUserConfig
 			{
@@ -47,7 +49,7 @@ namespace OLTLauncher
 		{
 			FieldInfo fieldConfigSystem = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
 			if(Type.GetType("Mono.Runtime") != null && fieldConfigSystem != null)
-				fieldConfigSystem.SetValue(null, new clsRefreshingConfigSystem((IInternalConfigSystem)fieldConfigSystem.GetValue(null)));
+				fieldConfigSystem.SetValue(null, new clsRefreshingConfigSystem(fieldConfigSystem.GetValue(null).GetType()));
 		}
 
 		public static string SafeString(object objValue)
