@@ -26,7 +26,7 @@ namespace OLTLauncher
             this.InitializeComponent();
         }
 
-        public bool SaveSetting()
+        public virtual bool SaveSetting()
         {
             string szKey = clsGlobalSetting.GetAddressKey(this.m_iSelected, false);
             if (szKey == null)

@@ -90,7 +90,7 @@ namespace OLTLauncher.Tests
 			frmSettings settings = new frmSettings();
 			TestHelper.GetPrivate<CheckBox>(settings, "chkProxy").Checked = true;
 			frmProxySetting proxySetting = new frmProxySetting();
-			proxySetting.txtProxyPort.Text = ((IPEndPoint)proxy.LocalEndpoint).Port.ToString();
+			proxySetting.txtBoxPort.Text = ((IPEndPoint)proxy.LocalEndpoint).Port.ToString();
 			Assert.True(proxySetting.SaveSetting());
 
 			IAsyncResult accept = proxy.BeginAcceptTcpClient(null, null);

@@ -119,6 +119,7 @@ namespace OLTLauncher.Tests
 			if(!process.HasExited)
 				process.Kill();
 			process.WaitForExit();
+			Directory.Delete(szHomeDir, true);
 		}
 	}
 }
