@@ -48,11 +48,6 @@ namespace OLTLauncher
             this.Close();
         }
 
-        private void btnCancel_Click(object sender, EventArgs e)
-        {
-            this.Close();
-        }
-
         private void InitializeComponent()
         {
             this.lblIPAddress = new Label();
@@ -98,7 +93,6 @@ namespace OLTLauncher
             this.btnCancel.Size = new Size(70, 23);
             this.btnCancel.TabIndex = 3;
             this.btnCancel.Text = "&Cancel";
-            this.btnCancel.Click += new EventHandler(this.btnCancel_Click);
 
             this.AcceptButton = this.btnSave;
             this.CancelButton = this.btnCancel;
