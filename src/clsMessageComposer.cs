@@ -315,10 +315,10 @@ namespace OLTLauncher
                 }
 
                 //if PATCH FILE NOTIFY then no time out
+                btTemp = null;
                 if (btParamMsgID != (byte)MsgID.PatchFileNotify)
                 {
                     iCounter++;
-                    btTemp = null;
                     if (iCounter == 5000)
                     {
                         break;
@@ -347,16 +347,21 @@ namespace OLTLauncher
 
             int currentRead = 0;
 
-            while (true)
+            try
             {
-                currentRead = decompressionStream.Read(rawBuffer, 0, rawBuffer.Length);
-                if (currentRead == 0) break;
-                decompressedFile.Write(rawBuffer, 0, currentRead);
+                while (true)
+                {
+                    currentRead = decompressionStream.Read(rawBuffer, 0, rawBuffer.Length);
+                    if (currentRead == 0) break;
+                    decompressedFile.Write(rawBuffer, 0, currentRead);
+                }
             }
-
-            sourceFile.Close();
-            decompressionStream.Close();
-            decompressedFile.Close();
+            finally
+            {
+                sourceFile.Close();
+                decompressionStream.Close();
+                decompressedFile.Close();
+            }
 
             return true;
         }
@@ -472,7 +477,6 @@ namespace OLTLauncher
             byte[] btTokenLength = new byte[4];
             btTokenLength = BitConverter.GetBytes(iTokenLength);
             Array.Reverse(btTokenLength);
-            iBodyLen += btTokenLength.Length;
 
             byte[] bytTokenLength = asciiEncoding.GetBytes(sToken);
             byte[] bytTempToken = new byte[sToken.Length];
@@ -483,7 +487,6 @@ namespace OLTLauncher
             byte[] btDeviceIdLength = new byte[4];
             btDeviceIdLength = BitConverter.GetBytes(iDeviceIdLength);
             Array.Reverse(btDeviceIdLength);
-            iBodyLen += btDeviceIdLength.Length;
 
             byte[] bytDeviceIdLength = asciiEncoding.GetBytes(sDeviceId);
             byte[] bytTempDeviceId = new byte[sDeviceId.Length];
@@ -619,7 +622,7 @@ namespace OLTLauncher
             int iTotalKeyLen = 0;
             byte[] btKeyLenPerKey = null;
             byte[] btKeyAmount = null;
-            byte[] btKey = null;
+            byte[] btKey = new byte[0];
             int iOffset = 0;
 
             switch (iAutoUpdateID)

@@ -99,6 +99,7 @@ namespace OLTLauncher
                 // use for this button.
                 frm.m_iSelected = 1;
                 frm.ShowDialog();
+                frm.Dispose();
             }
             if (this.radPrivateMain.Checked)
             {
@@ -107,6 +108,7 @@ namespace OLTLauncher
                 frm.txtBoxPort.Text = ConfigurationManager.AppSettings["MainPrivatePort"];
                 frm.m_iSelected = 2;
                 frm.ShowDialog();
+                frm.Dispose();
             }
             if (this.radPublicBackup.Checked)
             {
@@ -115,6 +117,7 @@ namespace OLTLauncher
                 frm.txtBoxPort.Text = ConfigurationManager.AppSettings["MainBackupPort"];
                 frm.m_iSelected = 3;
                 frm.ShowDialog();
+                frm.Dispose();
             }
             if (this.radPrivateBackup.Checked)
             {
@@ -123,6 +126,7 @@ namespace OLTLauncher
                 frm.txtBoxPort.Text = ConfigurationManager.AppSettings["PrivateBackupPort"];
                 frm.m_iSelected = 4;
                 frm.ShowDialog();
+                frm.Dispose();
             }
         }
 

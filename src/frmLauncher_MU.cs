@@ -53,6 +53,8 @@ namespace OLTLauncher
                 ref this.szIPAddressBackup, ref this.iPortBackup);
 
             clsGlobalSetting.OpenSocket(this.szIPAddress, this.iPort, this.szIPAddressBackup, this.iPortBackup);
+            // the update thread's BeginInvoke calls need the window handle
+            this.CreateHandle();
             this._UpdateThread = new Thread(new ThreadStart(this.StartingUpdate));
             this._UpdateThread.Start();
         }
@@ -86,7 +88,7 @@ namespace OLTLauncher
                 }
                 else
                 {
-                    this.progressBar1.Value = this._iMax;
+                    this.progressBar1.Value = this._iMin;
                 }
             }
             else
@@ -106,7 +108,7 @@ namespace OLTLauncher
         public void SetValueProgressBar(int iLen)
         {
             this._iLen = iLen;
-            this.progressBar1.BeginInvoke(new DelegateChangeProgressBar(this.SetValueProgressBarMethod));
+            this.progressBar1.Invoke(new DelegateChangeProgressBar(this.SetValueProgressBarMethod));
         }
 
         public void StartingUpdate()
@@ -174,17 +176,19 @@ namespace OLTLauncher
                         Directory.CreateDirectory(str5);
                     }
                 }
-                catch (Exception)
+                catch (Exception exception3)
                 {
+                    this.UpdateLabelText(exception3.Message);
+                    return;
                 }
                 this.InitProgressBar(0, this.CalculateTotalSize(), 0);
                 string str19;
                 IntPtr moduleHandle;
                 ProcessStartInfo startInfo;
                 ProcessStartInfo info2;
+                StreamReader reader = null;
                 try
                 {
-                    StreamReader reader;
                     string[] strArray;
                     string str9;
                     uint num;
@@ -299,7 +303,7 @@ namespace OLTLauncher
                                     }
                                 }
                                 File.Delete(path + @"\" + strArray2[0]);
-                                if (!File.Exists(path + strArray2[0]))
+                                if (!File.Exists(path + @"\" + strArray2[0]))
                                 {
                                     Thread.Sleep(25);
                                     this.UpdateLabelText("copying file to local patch folder now...");
@@ -438,7 +442,7 @@ namespace OLTLauncher
                                     }
                                 }
                                 File.Delete(path + @"\" + strArray6[0]);
-                                if (!File.Exists(path + strArray6[0]))
+                                if (!File.Exists(path + @"\" + strArray6[0]))
                                 {
                                     Thread.Sleep(25);
                                     this.UpdateLabelText("copying file to local patch folder now...");
@@ -491,6 +495,12 @@ namespace OLTLauncher
                 catch (Exception exception)
                 {
                     string message = exception.Message;
+                    if (reader != null)
+                    {
+                        reader.Close();
+                    }
+                    this.UpdateLabelText(message);
+                    return;
                 }
                 if ((this.bLauncherUpdate || this.bCommDLLUpdate) || this.bConfigUpdate)
                 {
@@ -509,7 +519,7 @@ namespace OLTLauncher
                         str19 = exception2.Message;
                         MessageBox.Show(str19);
                     }
-                    base.Close();
+                    base.Invoke(new MethodInvoker(base.Close));
                 }
                 else if (this.bThereIsUpdate)
                 {
@@ -583,14 +593,14 @@ namespace OLTLauncher
                 }
                 else
                 {
-                    char ch = BitConverter.ToChar(byts, 6);
+                    char ch = (char)byts[6];
                     if (ch == '0')
                     {
                         MessageBox.Show("Failed Login");
                     }
                     else
                     {
-                        ch = BitConverter.ToChar(byts, 7);
+                        ch = (char)byts[7];
                         if (ch == 'A')
                         {
                             MessageBox.Show("Failed Server (no server ready) ");
@@ -731,6 +741,7 @@ namespace OLTLauncher
             {
                 frmSettings settings = new frmSettings();
                 DialogResult result = settings.ShowDialog();
+                settings.Dispose();
                 if (result == DialogResult.Retry)
                 {
                     if (this._UpdateThread != null)

@@ -49,6 +49,8 @@ namespace OLTLauncher
 			clsGlobalSetting.SetSzIpAddress(ConfigurationManager.AppSettings["SelectedConnection"],
 				ref szIPAddress, ref iPort, ref szIPAddressBackup, ref iPortBackup);
 			clsGlobalSetting.OpenSocket(szIPAddress, iPort, szIPAddressBackup, iPortBackup);
+			// the update thread's BeginInvoke calls need the window handle
+			CreateHandle();
 			_UpdateThread = new Thread(new ThreadStart(StartingUpdate));
 			_UpdateThread.Start();
 		}
@@ -84,7 +86,7 @@ namespace OLTLauncher
 			}
 			if(progressBar1.Value + _iLen < _iMin)
 			{
-				progressBar1.Value = _iMax;
+				progressBar1.Value = _iMin;
 				return;
 			}
 			progressBar1.Value += _iLen;
@@ -101,7 +103,7 @@ namespace OLTLauncher
 		public void SetValueProgressBar(int iLen)
 		{
 			_iLen = iLen;
-			progressBar1.BeginInvoke(new DelegateChangeProgressBar(
+			progressBar1.Invoke(new DelegateChangeProgressBar(
 				SetValueProgressBarMethod));
 		}
 		public void StartingUpdate()
@@ -194,9 +196,12 @@ namespace OLTLauncher
 			catch(Exception ex)
 			{
 				string szMsg = ex.Message;
+				UpdateLabelText(szMsg);
+				return;
 			}
 
 			InitProgressBar(0, CalculateTotalSize(), 0);
+			StreamReader FileStream = null;
 			
 			try
 			{
@@ -205,7 +210,7 @@ namespace OLTLauncher
 				{
 					if(File.Exists("patcher.txt"))
 						File.Delete("patcher.txt");
-					StreamReader FileStream = new StreamReader(szLocalPath+@"\patch.dat",false);
+					FileStream = new StreamReader(szLocalPath+@"\patch.dat",false);
 					string[] dataFile = File.ReadAllLines(szLocalPath + @"\patch.dat");
 					string[] dataPatcherFile = new string[dataFile.Length];
 					int iPatcherLine = 0;
@@ -258,7 +263,7 @@ namespace OLTLauncher
 								}
 								// delete the old copy of the file
 								File.Delete(szLocalPatchDir + @"\" + szPatchFile[0]);					
-								if(!File.Exists(szLocalPatchDir + szPatchFile[0]))
+								if(!File.Exists(szLocalPatchDir + @"\" + szPatchFile[0]))
 								{
 									Thread.Sleep(25);
 									UpdateLabelText("copying file to local patch folder now...");
@@ -420,7 +425,7 @@ namespace OLTLauncher
 							}
 							// delete the old copy of the file
 							File.Delete(szLocalPatchDir + @"\" + szCurrLine[0]);					
-							if(!File.Exists(szLocalPatchDir + szCurrLine[0]))
+							if(!File.Exists(szLocalPatchDir + @"\" + szCurrLine[0]))
 							{
 								Thread.Sleep(25);
 								UpdateLabelText("copying file to local patch folder now...");
@@ -500,6 +505,10 @@ namespace OLTLauncher
 			catch(Exception ex)
 			{
 				string szMsg = ex.Message;
+				if(FileStream != null)
+					FileStream.Close();
+				UpdateLabelText(szMsg);
+				return;
 			}
 
 			if(bLauncherUpdate || bCommDLLUpdate || bConfigUpdate)
@@ -520,7 +529,7 @@ namespace OLTLauncher
 					string szMsg = ex.Message;
 					MessageBox.Show(szMsg);
 				}
-				Close();
+				Invoke(new MethodInvoker(Close));
 			}
 			else if(bThereIsUpdate)
 			{
@@ -587,14 +596,14 @@ namespace OLTLauncher
 				return;
 			}
 
-			char cRet = BitConverter.ToChar(packetToReceive, 6);
+			char cRet = (char)packetToReceive[6];
 			if(cRet == '0')
 			{
 				MessageBox.Show("Failed Login");
 				return;
 			}
 			else
-				cRet = BitConverter.ToChar(packetToReceive, 7);
+				cRet = (char)packetToReceive[7];
 			
 			if(cRet=='A')
 				MessageBox.Show("Failed Server (no server ready) ");
@@ -778,6 +787,7 @@ namespace OLTLauncher
 		{
 			frmConnSetup_FZ frmCS= new frmConnSetup_FZ();
 			frmCS.ShowDialog();
+			frmCS.Dispose();
 			if (clsGlobalSetting.bRestart)
 			{
 				clsGlobalSetting.bRestart = false;

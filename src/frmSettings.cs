@@ -397,6 +397,7 @@ namespace OLTLauncher
                 }
                 publicMainConfig.m_iSelected = 1;
                 publicMainConfig.ShowDialog();
+                publicMainConfig.Dispose();
             }
             if (this.radPrivateMain.Checked)
             {
@@ -413,6 +414,7 @@ namespace OLTLauncher
                 }
                 privateMainConfig.m_iSelected = 2;
                 privateMainConfig.ShowDialog();
+                privateMainConfig.Dispose();
             }
             if (this.radPublicBackup.Checked)
             {
@@ -429,6 +431,7 @@ namespace OLTLauncher
                 }
                 publicBackupConfig.m_iSelected = 3;
                 publicBackupConfig.ShowDialog();
+                publicBackupConfig.Dispose();
             }
             if (this.radPrivateBackup.Checked)
             {
@@ -445,6 +448,7 @@ namespace OLTLauncher
                 }
                 privateBackupConfig.m_iSelected = 4;
                 privateBackupConfig.ShowDialog();
+                privateBackupConfig.Dispose();
             }
         }
 
@@ -508,6 +512,7 @@ namespace OLTLauncher
         {
             frmProxySetting frmProxySetting = new frmProxySetting();
             frmProxySetting.ShowDialog();
+            frmProxySetting.Dispose();
         }
 
         /// <summary>

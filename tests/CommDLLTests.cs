@@ -9,15 +9,6 @@ namespace OLTLauncher.Tests
 	// Packets through clsServiceDll and the CommDLL stand-in, with a listener here as the server.
 	public class CommDLLTests
 	{
-		private static void Write(NetworkStream stream, byte btMsgID, byte[] btBody)
-		{
-			byte[] btPacket = new byte[6 + btBody.Length];
-			Buffer.BlockCopy(BitConverter.GetBytes(2 + btBody.Length), 0, btPacket, 0, 4);
-			btPacket[4] = btMsgID;
-			Buffer.BlockCopy(btBody, 0, btPacket, 6, btBody.Length);
-			stream.Write(btPacket, 0, btPacket.Length);
-		}
-
 		[Fact]
 		public void PatchFileIsWrittenFromProgressPacketsAndADropEndsTheWait()
 		{
@@ -36,8 +27,10 @@ namespace OLTLauncher.Tests
 				Assert.Equal(packet.Length, stream.Read(btReceived, 0, btReceived.Length));
 				Assert.Equal(packet, btReceived);
 
-				Write(stream, (byte)clsMessageComposer.MsgID.Packet_Progress, new byte[] { 3, 0, 0, 0, (byte)'a', (byte)'b', (byte)'c' });
-				Write(stream, (byte)clsMessageComposer.MsgID.PatchFileNotify, new byte[0]);
+				TestHelper.WritePacket(stream, (byte)clsMessageComposer.MsgID.Packet_Progress, new byte[] { 3, 0, 0, 0, (byte)'a', (byte)'b', (byte)'c' });
+				// A packet that no one waits for is passed over while the patch file notify is awaited.
+				TestHelper.WritePacket(stream, (byte)clsMessageComposer.MsgID.LoginToLoadBalancing, new byte[] { (byte)'1', 0 });
+				TestHelper.WritePacket(stream, (byte)clsMessageComposer.MsgID.PatchFileNotify, new byte[0]);
 				Assert.Equal((byte)MESSAGE.DATA_INCOMING, clsMessageComposer.WaitForExpectedIncomingData((int)MESSAGE.INCOMING_DATA, ref btReceived));
 				Assert.Equal(3u, BitConverter.ToUInt32(btReceived, 6));
 				Assert.Equal((byte)MESSAGE.INCOMING_DATA, clsMessageComposer.WaitForExpectedIncomingData((int)MESSAGE.INCOMING_DATA, ref btReceived));
@@ -50,6 +43,22 @@ namespace OLTLauncher.Tests
 			byte[] login = clsMessageComposer.msgLoginToLB("ALICE", "alice123", "WWxy", 1);
 			Assert.False(clsServiceDll.SendPacketToServer(login, (uint)login.Length));
 			Assert.Equal((byte)MESSAGE.DISCONNECT_PREPARE, clsMessageComposer.WaitForExpectedIncomingData((int)MESSAGE.LOGIN_RESPONSE, ref btReceived));
+		}
+
+		[Fact]
+		public void NewLoginAndKeylessAutoUpdatePacketsCountTheirBody()
+		{
+			// [length][id][server]["tok" length]["tok"]["device" length]["device"]
+			byte[] packet = clsMessageComposer.msgLoginToLBNew("tok", "device");
+			Assert.Equal(2 + 4 + 3 + 4 + 6, BitConverter.ToInt32(packet, 0));
+			Assert.Equal(4 + 2 + 4 + 3 + 4 + 6, packet.Length);
+			Assert.Equal("device", System.Text.Encoding.ASCII.GetString(packet, packet.Length - 6, 6));
+
+			// [length][id][server][flag][update id], with no keys
+			packet = clsMessageComposer.msgSetUnsetAutoUpdate('1', (short)clsMessageComposer.AutoUpdateID.BestOrderBook, new string[0]);
+			Assert.Equal(3 + 2, BitConverter.ToInt32(packet, 0));
+			Assert.Equal(new byte[] { (byte)'1', 0, 2 }, new byte[] { packet[6], packet[7], packet[8] });
+			Assert.Equal(4 + 3 + 2, packet.Length);
 		}
 	}
 }

@@ -1,13 +1,27 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
 namespace OLTLauncher.Tests
 {
-	// The update and login jobs of frmLauncher_WW against the LB stand-in, in a new run folder.
+	// The update and login jobs of frmLauncher_WW, and of frmLauncher_MU where it does the same,
+	// against the LB stand-in, in a new run folder.
 	public class LauncherJobTests
 	{
+		private static Form RunLauncher(string szBrand, int iDelay = 0)
+		{
+			return TestHelper.RunForm<Form>(() => szBrand == "MU" ? (Form)new frmLauncher_MU() : new frmLauncher_WW(), iDelay);
+		}
+
+		private static string LabelText(Form frm)
+		{
+			return TestHelper.GetPrivate<string>(frm, "_szText");
+		}
+
 		private static string ReadStarted()
 		{
 			return File.Exists("started.log") ? File.ReadAllText("started.log") : "";
@@ -19,15 +33,20 @@ namespace OLTLauncher.Tests
 				frm.Invoke(new MethodInvoker(frm.Close));
 		}
 
-		[Fact]
-		public void FirstStartFetchesEveryListedFileAndRestartsThroughThePatcher()
+		[Theory]
+		[InlineData("WW")]
+		[InlineData("MU")]
+		public void FirstStartFetchesEveryListedFileAndRestartsThroughThePatcher(string szBrand)
 		{
 			using(LBRun lb = new LBRun())
 			{
 				string szRunDir = TestHelper.NewRunDir();
-				frmLauncher_WW frm = TestHelper.RunForm(() => new frmLauncher_WW());
-				Assert.True(TestHelper.WaitFor(() => ReadStarted().Contains("RunLauncher")), frm._szText);
-				Assert.True(frm.IsDisposed);
+				// The update thread ends by closing the window, which must happen on the window's thread.
+				Control.CheckForIllegalCrossThreadCalls = true;
+				Form frm = RunLauncher(szBrand);
+				Assert.True(TestHelper.WaitFor(() => ReadStarted().Contains("RunLauncher")), LabelText(frm));
+				Control.CheckForIllegalCrossThreadCalls = false;
+				Assert.True(TestHelper.WaitFor(() => frm.IsDisposed));
 				Assert.StartsWith("Northwind trading client data file.", File.ReadAllText(@"Patch/readme.txt"));
 				Assert.Equal(File.ReadAllText(lb.szHomeDir + "/LBPatch/Template/template.xml"), File.ReadAllText("Patch/template.xml"));
 				Assert.False(File.Exists("Patch/readme.txt.gz") || File.Exists("template.xml"));
@@ -87,15 +106,78 @@ namespace OLTLauncher.Tests
 			}
 		}
 
-		[Fact]
-		public void NoLBListeningEndsTheUpdateAtDisconnected()
+		[Theory]
+		[InlineData("WW")]
+		[InlineData("MU")]
+		public void LoginReadsEachResultCodeFromItsOwnByte(string szBrand)
+		{
+			// From a run folder of over 64 characters the launcher fetches no update, so a listener
+			// here can play the LB for the login alone.
+			string szRunDir = TestHelper.NewRunDir();
+			string szLongDir = Path.Combine(szRunDir, new string('d', 64));
+			Directory.CreateDirectory(Path.Combine(szLongDir, "Bin"));
+			File.Copy(Path.Combine(szRunDir, "Bin", "Main.exe"), Path.Combine(szLongDir, "Bin", "Main.exe"));
+			Environment.CurrentDirectory = szLongDir;
+			clsGlobalSetting.bTemplate = false;
+			TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+			server.Start();
+			TestHelper.SetSettings("SelectedConnection", "1", "UseProxy", "0",
+				"MainPublicPort", ((IPEndPoint)server.LocalEndpoint).Port.ToString(), "MainBackupPort", TestHelper.FreePort().ToString());
+			IAsyncResult accept = server.BeginAcceptTcpClient(null, null);
+			Form frm = RunLauncher(szBrand);
+			using(TcpClient client = server.EndAcceptTcpClient(accept))
+			{
+				Assert.True(TestHelper.WaitFor(() => LabelText(frm) == "Application current directory is too long ..."));
+				// Accepted: '1', then a zero byte, and other data right after them.
+				byte[] btBody = new byte[33];
+				btBody[0] = (byte)'1';
+				btBody[2] = (byte)'X';
+				btBody[13] = (byte)'D';
+				btBody[32] = 7;
+				TestHelper.WritePacket(client.GetStream(), (byte)MESSAGE.LOGIN_RESPONSE, btBody);
+				frm.BeginInvoke(new MethodInvoker(() =>
+				{
+					TestHelper.GetPrivate<TextBox>(frm, "txtUserID").Text = "ALICE";
+					TestHelper.GetPrivate<TextBox>(frm, "txtPsw").Text = "alice123";
+					TestHelper.CallPrivate(frm, "SubmitToServer");
+				}));
+				Assert.True(TestHelper.WaitFor(() => ReadStarted().Contains("Main.exe")));
+				Assert.Equal(new string[] { "IPCONFIG|D|7|1.01|1|ALICE|alice123|0" }, File.ReadAllLines("Session.txt"));
+			}
+			server.Stop();
+		}
+
+		[Theory]
+		[InlineData("WW")]
+		[InlineData("MU")]
+		public void ACorruptDownloadStopsTheUpdateWithItsErrorAndLoginStaysOff(string szBrand)
+		{
+			using(LBRun lb = new LBRun())
+			{
+				TestHelper.NewRunDir();
+				File.WriteAllText(lb.szHomeDir + "/LBPatch/Data/readme.txt.gz", "cut off");
+				Form frm = RunLauncher(szBrand);
+				Thread thread = TestHelper.GetPrivate<Thread>(frm, "_UpdateThread");
+				Assert.True(TestHelper.WaitFor(() => !thread.IsAlive));
+				Assert.False(TestHelper.GetPrivate<bool>(frm, "bOkayStart"), LabelText(frm));
+				Assert.NotEqual("extracting file readme.txt.gz", LabelText(frm));
+				Assert.False(File.Exists("started.log"));
+				CloseForm(frm);
+			}
+		}
+
+		[Theory]
+		[InlineData("WW")]
+		[InlineData("MU")]
+		public void NoLBListeningEndsTheUpdateAtDisconnected(string szBrand)
 		{
 			TestHelper.NewRunDir();
 			TestHelper.SetSettings("SelectedConnection", "1", "UseProxy", "0",
 				"MainPublicPort", TestHelper.FreePort().ToString(), "MainBackupPort", TestHelper.FreePort().ToString());
-			frmLauncher_WW frm = TestHelper.RunForm(() => new frmLauncher_WW());
-			Assert.True(TestHelper.WaitFor(() => frm._szText == "Disconnected From LB"), frm._szText);
-			Assert.False(frm.bOkayStart);
+			// The update thread may report before Application.Run shows the window.
+			Form frm = RunLauncher(szBrand, 500);
+			Assert.True(TestHelper.WaitFor(() => LabelText(frm) == "Disconnected From LB"), LabelText(frm));
+			Assert.False(TestHelper.GetPrivate<bool>(frm, "bOkayStart"));
 			CloseForm(frm);
 		}
 	}

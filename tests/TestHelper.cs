@@ -68,16 +68,26 @@ namespace OLTLauncher.Tests
 			return true;
 		}
 
-		// Runs the form as Program.Main does, on a UI thread of its own.
-		public static T RunForm<T>(Func<T> fnNew) where T : Form
+		// Runs the form as Program.Main does, on a UI thread of its own, iDelay ms after its constructor.
+		public static T RunForm<T>(Func<T> fnNew, int iDelay = 0) where T : Form
 		{
 			T frm = null;
-			Thread thread = new Thread(() => { frm = fnNew(); Application.Run(frm); });
+			Thread thread = new Thread(() => { frm = fnNew(); Thread.Sleep(iDelay); Application.Run(frm); });
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.IsBackground = true;
 			thread.Start();
 			WaitFor(() => frm != null && frm.IsHandleCreated);
 			return frm;
+		}
+
+		// Sends a packet as the LB frames it: [body length][message id][server id][btBody].
+		public static void WritePacket(NetworkStream stream, byte btMsgID, byte[] btBody)
+		{
+			byte[] btPacket = new byte[6 + btBody.Length];
+			Buffer.BlockCopy(BitConverter.GetBytes(2 + btBody.Length), 0, btPacket, 0, 4);
+			btPacket[4] = btMsgID;
+			Buffer.BlockCopy(btBody, 0, btPacket, 6, btBody.Length);
+			stream.Write(btPacket, 0, btPacket.Length);
 		}
 
 		public static object CallPrivate(object obj, string szMethod, params object[] args)
@@ -87,7 +97,7 @@ namespace OLTLauncher.Tests
 
 		public static T GetPrivate<T>(object obj, string szField)
 		{
-			return (T)obj.GetType().GetField(szField, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(obj);
+			return (T)obj.GetType().GetField(szField, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(obj);
 		}
 	}
 
