@@ -115,8 +115,7 @@ namespace OLTLauncher.Tests
 			// here can play the LB for the login alone.
 			string szRunDir = TestHelper.NewRunDir();
 			string szLongDir = Path.Combine(szRunDir, new string('d', 64));
-			Directory.CreateDirectory(Path.Combine(szLongDir, "Bin"));
-			File.Copy(Path.Combine(szRunDir, "Bin", "Main.exe"), Path.Combine(szLongDir, "Bin", "Main.exe"));
+			TestHelper.CopyDir(Path.Combine(szRunDir, "Bin"), Path.Combine(szLongDir, "Bin"));
 			Environment.CurrentDirectory = szLongDir;
 			clsGlobalSetting.bTemplate = false;
 			TcpListener server = new TcpListener(IPAddress.Loopback, 0);
