@@ -31,8 +31,8 @@ namespace OLTLauncher
         private RadioButton radPrivateBackup;
         private RadioButton radPrivateMain;
         private RadioButton radPublicBackup;
-        private Label label2;
-        private Label label4;
+        private Label lblTitle;
+        private Label lblVersion;
         private Button btnProxySetup;
         private CheckBox chkProxy;
         /// <summary>
@@ -59,8 +59,7 @@ namespace OLTLauncher
         }
 
         /// <summary>
-        /// Builds the controls and wires events: btnClose runs button4_Click, btnSet runs
-        /// button3_Click and btnSetup runs button2_Click. chkProxy's CheckedChanged is attached
+        /// Builds the controls and wires their events. chkProxy's CheckedChanged is attached
         /// here, so any later change to Checked fires it, including the one the constructor makes.
         /// Suspending and resuming layout keeps the group box from relaying itself out after each
         /// added control.
@@ -75,8 +74,8 @@ namespace OLTLauncher
             this.radPrivateBackup = new RadioButton();
             this.radPrivateMain = new RadioButton();
             this.radPublicBackup = new RadioButton();
-            this.label2 = new Label();
-            this.label4 = new Label();
+            this.lblTitle = new Label();
+            this.lblVersion = new Label();
             this.chkProxy = new CheckBox();
             this.btnProxySetup = new Button();
             this.groupBox1.SuspendLayout();
@@ -91,7 +90,7 @@ namespace OLTLauncher
             this.btnClose.TabIndex = 9;
             this.btnClose.Text = "&Close";
             this.btnClose.UseVisualStyleBackColor = false;
-            this.btnClose.Click += new EventHandler(this.button4_Click);
+            this.btnClose.Click += new EventHandler(this.btnClose_Click);
             // 
             // btnSet
             // 
@@ -102,7 +101,7 @@ namespace OLTLauncher
             this.btnSet.TabIndex = 8;
             this.btnSet.Text = "Se&t";
             this.btnSet.UseVisualStyleBackColor = false;
-            this.btnSet.Click += new EventHandler(this.button3_Click);
+            this.btnSet.Click += new EventHandler(this.btnSet_Click);
             // 
             // btnSetup
             // 
@@ -113,7 +112,7 @@ namespace OLTLauncher
             this.btnSetup.TabIndex = 7;
             this.btnSetup.Text = "Set&up";
             this.btnSetup.UseVisualStyleBackColor = false;
-            this.btnSetup.Click += new EventHandler(this.button2_Click);
+            this.btnSetup.Click += new EventHandler(this.btnSetup_Click);
             // 
             // groupBox1
             // 
@@ -180,24 +179,24 @@ namespace OLTLauncher
             this.radPublicBackup.Text = "Public &Backup";
             this.radPublicBackup.UseVisualStyleBackColor = true;
             // 
-            // label2
+            // lblTitle
             // 
-            this.label2.AutoSize = true;
-            this.label2.Font = new Font("Microsoft Sans Serif", 16f, FontStyle.Bold, GraphicsUnit.Point, 0);
-            this.label2.Location = new Point(12, 9);
-            this.label2.Name = "label2";
-            this.label2.Size = new Size(254, 26);
-            this.label2.TabIndex = 5;
-            this.label2.Text = "CONNECTION SETUP";
+            this.lblTitle.AutoSize = true;
+            this.lblTitle.Font = new Font("Microsoft Sans Serif", 16f, FontStyle.Bold, GraphicsUnit.Point, 0);
+            this.lblTitle.Location = new Point(12, 9);
+            this.lblTitle.Name = "lblTitle";
+            this.lblTitle.Size = new Size(254, 26);
+            this.lblTitle.TabIndex = 5;
+            this.lblTitle.Text = "CONNECTION SETUP";
             // 
-            // label4
+            // lblVersion
             // 
-            this.label4.AutoSize = true;
-            this.label4.Location = new Point(252, 173);
-            this.label4.Name = "label4";
-            this.label4.Size = new Size(213, 13);
-            this.label4.TabIndex = 10;
-            this.label4.Text = "Launcher Ver. 1.0, All Right Reserved 2012";
+            this.lblVersion.AutoSize = true;
+            this.lblVersion.Location = new Point(252, 173);
+            this.lblVersion.Name = "lblVersion";
+            this.lblVersion.Size = new Size(213, 13);
+            this.lblVersion.TabIndex = 10;
+            this.lblVersion.Text = "Launcher Ver. 1.0, All Right Reserved 2012";
             // 
             // chkProxy
             // 
@@ -227,12 +226,12 @@ namespace OLTLauncher
             this.AutoScaleDimensions = new SizeF(6f, 13f);
             this.AutoScaleMode = AutoScaleMode.Font;
             this.ClientSize = new Size(475, 196);
-            this.Controls.Add(this.label4);
+            this.Controls.Add(this.lblVersion);
             this.Controls.Add(this.btnClose);
             this.Controls.Add(this.btnSet);
             this.Controls.Add(this.btnSetup);
             this.Controls.Add(this.groupBox1);
-            this.Controls.Add(this.label2);
+            this.Controls.Add(this.lblTitle);
             this.FormBorderStyle = FormBorderStyle.Fixed3D;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
@@ -249,127 +248,118 @@ namespace OLTLauncher
         {
             // Must run first, because every control read or set below is created here.
             this.InitializeComponent();
-            string szConnection;
             // SelectedConnection decides which key pair becomes the main address and which becomes
             // the backup. For example, "3" without bVirtual loads MainBackup and MainBackupPort as
             // main and MainPublic and MainPublicPort as backup, then checks radPublicBackup. A
             // missing key or any other value leaves all four radio buttons unchecked.
-            if ((szConnection = ConfigurationManager.AppSettings["SelectedConnection"]) != null)
+            string szSelected = ConfigurationManager.AppSettings["SelectedConnection"];
+            if (szSelected != null)
             {
-                string szConnectionCopy = szConnection;
-                string szSelected = szConnectionCopy;
-                if (szSelected != null)
+                if (szSelected != "1")
                 {
-                    if (!(szSelected == "1"))
+                    if (szSelected != "2")
                     {
-                        if (!(szSelected == "2"))
+                        if (szSelected != "3")
                         {
-                            if (!(szSelected == "3"))
+                            if (szSelected == "4")
                             {
-                                if (szSelected == "4")
+                                // Code 4: the private backup pair is main and the private main
+                                // pair is its backup, read from the V keys when bVirtual is
+                                // set.
+                                if (clsGlobalSetting.bVirtual)
                                 {
-                                    // Code 4: the private backup pair is main and the private main
-                                    // pair is its backup, read from the V keys when bVirtual is
-                                    // set.
-                                    if (clsGlobalSetting.bVirtual)
-                                    {
-                                        this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["PrivateBackupV"]);
-                                        this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["PrivateBackupPortV"]);
-                                        this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPrivateV"]);
-                                        this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPrivatePortV"]);
-                                        this.radPrivateBackup.Checked = true;
-                                    }
-                                    else
-                                    {
-                                        this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["PrivateBackup"]);
-                                        this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["PrivateBackupPort"]);
-                                        this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPrivate"]);
-                                        this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPrivatePort"]);
-                                        this.radPrivateBackup.Checked = true;
-                                    }
+                                    this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["PrivateBackupV"]);
+                                    this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["PrivateBackupPortV"]);
+                                    this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPrivateV"]);
+                                    this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPrivatePortV"]);
+                                    this.radPrivateBackup.Checked = true;
                                 }
-                            }
-                            else if (clsGlobalSetting.bVirtual)
-                            {
-                                // Code 3 with bVirtual: the public backup pair is main and the
-                                // public main pair is its backup.
-                                this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainBackupV"]);
-                                this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainBackupPortV"]);
-                                this.szIPAddressBackup = ConfigurationManager.AppSettings["MainPublicV"];
-                                this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPublicPortV"]);
-                                this.radPublicBackup.Checked = true;
-                            }
-                            else
-                            {
-                                this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainBackup"]);
-                                this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainBackupPort"]);
-                                this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPublic"]);
-                                this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPublicPort"]);
-                                this.radPublicBackup.Checked = true;
+                                else
+                                {
+                                    this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["PrivateBackup"]);
+                                    this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["PrivateBackupPort"]);
+                                    this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPrivate"]);
+                                    this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPrivatePort"]);
+                                    this.radPrivateBackup.Checked = true;
+                                }
                             }
                         }
                         else if (clsGlobalSetting.bVirtual)
                         {
-                            // Code 2: the private main pair is main and the private backup pair is
-                            // its backup.
-                            this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPrivateV"]);
-                            this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPrivatePortV"]);
-                            this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["PrivateBackupV"]);
-                            this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["PrivateBackupPortV"]);
-                            this.radPrivateMain.Checked = true;
+                            // Code 3 with bVirtual: the public backup pair is main and the
+                            // public main pair is its backup.
+                            this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainBackupV"]);
+                            this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainBackupPortV"]);
+                            this.szIPAddressBackup = ConfigurationManager.AppSettings["MainPublicV"];
+                            this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPublicPortV"]);
+                            this.radPublicBackup.Checked = true;
                         }
                         else
                         {
-                            this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPrivate"]);
-                            this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPrivatePort"]);
-                            this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["PrivateBackup"]);
-                            this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["PrivateBackupPort"]);
-                            this.radPrivateMain.Checked = true;
+                            this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainBackup"]);
+                            this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainBackupPort"]);
+                            this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPublic"]);
+                            this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPublicPort"]);
+                            this.radPublicBackup.Checked = true;
                         }
                     }
                     else if (clsGlobalSetting.bVirtual)
                     {
-                        // Code 1: the public main pair is main and the public backup pair is its
-                        // backup.
-                        this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPublicV"]);
-                        this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPublicPortV"]);
-                        this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainBackupV"]);
-                        this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainBackupPortV"]);
-                        this.radPublicMain.Checked = true;
+                        // Code 2: the private main pair is main and the private backup pair is
+                        // its backup.
+                        this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPrivateV"]);
+                        this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPrivatePortV"]);
+                        this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["PrivateBackupV"]);
+                        this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["PrivateBackupPortV"]);
+                        this.radPrivateMain.Checked = true;
                     }
                     else
                     {
-                        this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPublic"]);
-                        this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPublicPort"]);
-                        this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainBackup"]);
-                        this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainBackupPort"]);
-                        this.radPublicMain.Checked = true;
+                        this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPrivate"]);
+                        this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPrivatePort"]);
+                        this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["PrivateBackup"]);
+                        this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["PrivateBackupPort"]);
+                        this.radPrivateMain.Checked = true;
                     }
                 }
-            }
-            string szProxy;
-            // UseProxy goes through SafeInt and then SafeString, and only the resulting text "0"
-            // or "1" changes the controls. Any other result leaves chkProxy unchecked and
-            // btnProxySetup enabled, as the designer built them.
-            if ((szProxy = clsGlobalSetting.SafeString(clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["UseProxy"]))) != null)
-            {
-                string szUseProxy = szProxy;
-                if (!(szUseProxy == "0"))
+                else if (clsGlobalSetting.bVirtual)
                 {
-                    if (szUseProxy == "1")
-                    {
-                        this.btnProxySetup.Enabled = true;
-                        // Setting Checked raises chkProxy_CheckedChanged, which writes UseProxy
-                        // back as "1" and saves the file while the form is still being built.
-                        this.chkProxy.Checked = true;
-                    }
+                    // Code 1: the public main pair is main and the public backup pair is its
+                    // backup.
+                    this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPublicV"]);
+                    this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPublicPortV"]);
+                    this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainBackupV"]);
+                    this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainBackupPortV"]);
+                    this.radPublicMain.Checked = true;
                 }
                 else
                 {
-                    // The checkbox is already unchecked here, so no event fires and only the
-                    // button needs disabling.
-                    this.btnProxySetup.Enabled = false;
+                    this.szIPAddress = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainPublic"]);
+                    this.iPort = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainPublicPort"]);
+                    this.szIPAddressBackup = clsGlobalSetting.SafeString(ConfigurationManager.AppSettings["MainBackup"]);
+                    this.iPortBackup = clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["MainBackupPort"]);
+                    this.radPublicMain.Checked = true;
                 }
+            }
+            // UseProxy goes through SafeInt and then SafeString, and only the resulting text "0"
+            // or "1" changes the controls. Any other result leaves chkProxy unchecked and
+            // btnProxySetup enabled, as the designer built them.
+            string szUseProxy = clsGlobalSetting.SafeString(clsGlobalSetting.SafeInt(ConfigurationManager.AppSettings["UseProxy"]));
+            if (szUseProxy != "0")
+            {
+                if (szUseProxy == "1")
+                {
+                    this.btnProxySetup.Enabled = true;
+                    // Setting Checked raises chkProxy_CheckedChanged, which writes UseProxy
+                    // back as "1" and saves the file while the form is still being built.
+                    this.chkProxy.Checked = true;
+                }
+            }
+            else
+            {
+                // The checkbox is already unchecked here, so no event fires and only the
+                // button needs disabling.
+                this.btnProxySetup.Enabled = false;
             }
         }
 
@@ -380,7 +370,7 @@ namespace OLTLauncher
         /// runs, and with none checked nothing opens. ShowDialog blocks until the editor closes,
         /// and its result is not read here.
         /// </summary>
-        private void button2_Click(object sender, EventArgs e)
+        private void btnSetup_Click(object sender, EventArgs e)
         {
             if (this.radPublicMain.Checked)
             {
@@ -458,7 +448,7 @@ namespace OLTLauncher
         /// for a missing key rather than adding it. With no radio button checked, the old value
         /// stays, but the file is still saved and the form still returns Retry.
         /// </summary>
-        private void button3_Click(object sender, EventArgs e)
+        private void btnSet_Click(object sender, EventArgs e)
         {
             Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             KeyValueConfigurationCollection settings = configuration.AppSettings.Settings;
@@ -494,7 +484,7 @@ namespace OLTLauncher
         /// Asks before closing. Yes returns Retry like the Set button but saves no selection. No
         /// closes the form, and under ShowDialog Windows Forms then reports Cancel.
         /// </summary>
-        private void button4_Click(object sender, EventArgs e)
+        private void btnClose_Click(object sender, EventArgs e)
         {
             DialogResult dialogResult = MessageBox.Show("Do you want to restart connection ?", "CONFIRMATION", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
             if (dialogResult == DialogResult.Yes)
@@ -510,14 +500,14 @@ namespace OLTLauncher
         /// </summary>
         private void btnProxySetup_Click(object sender, EventArgs e)
         {
-            frmProxySetting frmProxySetting = new frmProxySetting();
-            frmProxySetting.ShowDialog();
-            frmProxySetting.Dispose();
+            frmProxySetting frmProxy = new frmProxySetting();
+            frmProxy.ShowDialog();
+            frmProxy.Dispose();
         }
 
         /// <summary>
         /// Saves UseProxy on every change, independently of the Set button, and keeps btnProxySetup
-        /// enabled exactly while the box is checked. Like button3_Click, it needs the UseProxy key
+        /// enabled exactly while the box is checked. Like btnSet_Click, it needs the UseProxy key
         /// to exist already in the file. It refreshes the section so later AppSettings reads see
         /// the change.
         /// </summary>
@@ -525,7 +515,7 @@ namespace OLTLauncher
         {
             Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             KeyValueConfigurationCollection settings = configuration.AppSettings.Settings;
-            if (this.chkProxy.Checked == true)
+            if (this.chkProxy.Checked)
             {
                 this.btnProxySetup.Enabled = true;
                 settings["UseProxy"].Value = "1";

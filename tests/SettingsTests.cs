@@ -35,7 +35,7 @@ namespace OLTLauncher.Tests
 		{
 			frmSettings settings = new frmSettings();
 			TestHelper.GetPrivate<RadioButton>(settings, "radPublicBackup").Checked = true;
-			TestHelper.CallPrivate(settings, "button3_Click", null, EventArgs.Empty);
+			TestHelper.CallPrivate(settings, "btnSet_Click", null, EventArgs.Empty);
 			Assert.Equal(DialogResult.Retry, settings.DialogResult);
 			ReadSelected();
 			Assert.Equal(new object[] { "127.0.0.1", 5803, "127.0.0.1", 5801 }, new object[] { szIPAddress, iPort, szIPAddressBackup, iPortBackup });
