@@ -3,11 +3,9 @@ namespace OLTLauncher
     using System;
     using System.ComponentModel;
     using System.Configuration;
-    using System.Data;
     using System.Diagnostics;
     using System.Drawing;
     using System.IO;
-    using System.Runtime.InteropServices;
     using System.Text;
     using System.Threading;
     using System.Windows.Forms;
@@ -32,24 +30,19 @@ namespace OLTLauncher
         private TextBox txtPsw;
         private ProgressBar progressBar1;
         private Label label1;
-        public string _szText;
-        private string szIPAddress;
-        private string szIPAddressBackup;
-
-  
+        public string _szText = "Initializing, application not ready...";
+        private string szIPAddress = "";
+        private string szIPAddressBackup = "";
 
         public frmLauncher_MU()
         {
-            _szText = "Initializing, application not ready...";
-            this.szIPAddress = "";
-            this.szIPAddressBackup = "";
             this.InitializeComponent();
             this.label1.Text = this._szText;
             this.txtPsw.Enabled = false;
             this.txtUserID.Enabled = false;
 
             clsGlobalSetting.SetSzIpAddress(ConfigurationManager.AppSettings["SelectedConnection"],
-                ref this.szIPAddress,        ref this.iPort,
+                ref this.szIPAddress, ref this.iPort,
                 ref this.szIPAddressBackup, ref this.iPortBackup);
 
             clsGlobalSetting.OpenSocket(this.szIPAddress, this.iPort, this.szIPAddressBackup, this.iPortBackup);
@@ -113,134 +106,112 @@ namespace OLTLauncher
 
         public void StartingUpdate()
         {
-            ASCIIEncoding encoding = new ASCIIEncoding();
-            byte[] byts = null;
-            byte _id = 0;
+            byte[] subPacketBuffer = null;
+            byte bRet = 0;
             Thread.Sleep(25);
             this.UpdateLabelText("Login Success, checking for new update now ... ");
-            string currentDirectory = Directory.GetCurrentDirectory();
-            if (currentDirectory.Length > 0x40)
+            string szLocalPath = Directory.GetCurrentDirectory();
+            if (szLocalPath.Length > 64)
             {
                 this.UpdateLabelText("Application current directory is too long ...");
             }
             else
             {
-                byte[] packet = clsMessageComposer.msgPatchFile(currentDirectory, "", "patch.dat");
-                clsServiceDll.SendPacketToServer(packet, (uint)packet.Length);
-                while (_id != 0xfb)
+                byte[] packetToSend = clsMessageComposer.msgPatchFile(szLocalPath, "", "patch.dat");
+                clsServiceDll.SendPacketToServer(packetToSend, (uint)packetToSend.Length);
+                while (bRet != (int)MESSAGE.INCOMING_DATA)
                 {
-                    _id = clsMessageComposer.WaitForExpectedIncomingData(0xfb, ref byts);
-                    if (_id == 0xfd)
+                    bRet = clsMessageComposer.WaitForExpectedIncomingData((int)MESSAGE.INCOMING_DATA, ref subPacketBuffer);
+                    if (bRet == (int)MESSAGE.DISCONNECT_PREPARE)
                     {
                         this.UpdateLabelText("Disconnected From LB");
                         return;
                     }
-                    if (_id == 250)
+                    if (bRet == (int)MESSAGE.REQUEST_TIME_OUT)
                     {
                         this.UpdateLabelText("Request Time Out...");
                         return;
                     }
-                    if (_id == 0xf9)
+                    if (bRet == (int)MESSAGE.DATA_INCOMING)
                     {
-                        BitConverter.ToUInt32(byts, 6);
+                        BitConverter.ToUInt32(subPacketBuffer, 6);
                     }
                 }
-                string path = currentDirectory + @"\Patch";
-                string str3 = currentDirectory + @"\Data";
-                string str4 = currentDirectory + @"\Bin";
-                string str5 = currentDirectory + @"\Workspace";
+                string szLocalPatchDir = szLocalPath + @"\Patch";
+                string szLocalDataDir = szLocalPath + @"\Data";
+                string szLocalBinDir = szLocalPath + @"\Bin";
+                string szLocalWorkspaceDir = szLocalPath + @"\Workspace";
                 try
                 {
-                    if (!Directory.Exists(path))
+                    if (!Directory.Exists(szLocalPatchDir))
                     {
                         Thread.Sleep(25);
                         this.UpdateLabelText("Patch Directory Not Exist, creating patch directory now");
-                        Directory.CreateDirectory(path);
+                        Directory.CreateDirectory(szLocalPatchDir);
                     }
-                    if (!Directory.Exists(str3))
+                    if (!Directory.Exists(szLocalDataDir))
                     {
                         Thread.Sleep(25);
                         this.UpdateLabelText("Patch Data Directory Not Exist, creating data directory now");
-                        Directory.CreateDirectory(str3);
+                        Directory.CreateDirectory(szLocalDataDir);
                     }
-                    if (!Directory.Exists(str4))
+                    if (!Directory.Exists(szLocalBinDir))
                     {
                         Thread.Sleep(25);
                         this.UpdateLabelText("Patch Bin Directory Not Exist, creating bin directory now");
-                        Directory.CreateDirectory(str4);
+                        Directory.CreateDirectory(szLocalBinDir);
                     }
-                    if (!Directory.Exists(str5))
+                    if (!Directory.Exists(szLocalWorkspaceDir))
                     {
                         Thread.Sleep(25);
                         this.UpdateLabelText("Patch Workspace Directory Not Exist, patch workspace directory now");
-                        Directory.CreateDirectory(str5);
+                        Directory.CreateDirectory(szLocalWorkspaceDir);
                     }
                 }
-                catch (Exception exception3)
+                catch (Exception ex)
                 {
-                    this.UpdateLabelText(exception3.Message);
+                    this.UpdateLabelText(ex.Message);
                     return;
                 }
                 this.InitProgressBar(0, this.CalculateTotalSize(), 0);
-                string str19;
-                IntPtr moduleHandle;
-                ProcessStartInfo startInfo;
-                ProcessStartInfo info2;
                 StreamReader reader = null;
                 try
                 {
-                    string[] strArray;
-                    string str9;
-                    uint num;
-                    string fileName;
-                    string str12;
-                    StreamWriter writer;
-                    string[] strArray4;
-                    string[] strArray5;
-                    int num3;
-                    int num4;
-                    int num5;
-                    string path2;
-                    string[] strArray6;
-                    string[] strArray7;
-                    if (File.Exists(path + @"\patch.dat"))
+                    if (File.Exists(szLocalPatchDir + @"\patch.dat"))
                     {
-                        char[] separator = new char[] { '|' };
-                        string[] strArray2 = null;
-                        string[] strArray3 = null;
-                        string[] array = File.ReadAllLines(currentDirectory + @"\patch.dat");
-                        string[] strArray9 = File.ReadAllLines(path + @"\patch.dat");
-                        int index = 0;
-                        bool flag4 = false;
-                        bool flag5 = true;
-                        bool flag6 = false;
-                        for (int i = 0; i < array.Length; i++)
+                        string[] szCurrLine = null;
+                        string[] szReadLine = null;
+                        string[] szLogFile = File.ReadAllLines(szLocalPath + @"\patch.dat");
+                        string[] szPatcherFile = File.ReadAllLines(szLocalPatchDir + @"\patch.dat");
+                        int iLogLine = 0;
+                        bool bNeedDownload = false;
+                        bool bNeedCreateNewFile = true;
+                        bool bVersionChanged = false;
+                        for (int i = 0; i < szLogFile.Length; i++)
                         {
                             Thread.Sleep(25);
-                            string str8 = array[i];
-                            strArray2 = str8.Split(separator);
-                            if (strArray2.Length > 0)
+                            string szCurr = szLogFile[i];
+                            szCurrLine = szCurr.Split('|');
+                            if (szCurrLine.Length > 0)
                             {
-                                this.UpdateLabelText(strArray2[0]);
+                                this.UpdateLabelText(szCurrLine[0]);
                             }
                             else
                             {
-                                this.UpdateLabelText(str8);
+                                this.UpdateLabelText(szCurr);
                             }
-                            if (!flag6)
+                            if (!bVersionChanged)
                             {
-                                str9 = strArray9[index];
-                                char[] chArray2 = new char[] { '=' };
-                                strArray2 = str8.Split(chArray2);
-                                char[] chArray3 = new char[] { '=' };
-                                strArray3 = str9.Split(chArray3);
-                                if ((strArray2.Length > 1) && (strArray3.Length > 1))
+                                string szPatch = szPatcherFile[iLogLine];
+                                szCurrLine = szCurr.Split('=');
+                                szReadLine = szPatch.Split('=');
+                                if (szCurrLine.Length > 1 && szReadLine.Length > 1)
                                 {
-                                    if (strArray2[1] != strArray3[1])
+                                    if (szCurrLine[1] != szReadLine[1])
                                     {
                                         Thread.Sleep(25);
                                         this.UpdateLabelText("New update available, checking file to update");
-                                        flag6 = true;
+                                        bVersionChanged = true;
                                         this.bThereIsUpdate = true;
                                         continue;
                                     }
@@ -248,137 +219,137 @@ namespace OLTLauncher
                                     break;
                                 }
                             }
-                            for (num3 = 1; num3 < strArray9.Length; num3++)
+                            for (int a = 1; a < szPatcherFile.Length; a++)
                             {
-                                str9 = strArray9[num3];
-                                strArray3 = str9.Split(separator);
-                                strArray2 = str8.Split(separator);
-                                if (strArray2[0] == strArray3[0])
+                                string szLog = szPatcherFile[a];
+                                szReadLine = szLog.Split('|');
+                                szCurrLine = szCurr.Split('|');
+                                if (szCurrLine[0] == szReadLine[0])
                                 {
-                                    flag5 = false;
-                                    index = num3;
-                                    if (strArray2[3] != strArray3[3])
+                                    bNeedCreateNewFile = false;
+                                    iLogLine = a;
+                                    if (szCurrLine[3] != szReadLine[3])
                                     {
-                                        flag4 = true;
+                                        bNeedDownload = true;
                                         break;
                                     }
-                                    flag4 = false;
+                                    bNeedDownload = false;
                                     break;
                                 }
                             }
-                            if (flag5)
+                            if (bNeedCreateNewFile)
                             {
-                                flag4 = true;
+                                bNeedDownload = true;
                             }
-                            if (flag4)
+                            if (bNeedDownload)
                             {
-                                flag4 = false;
-                                if (!IsInsideFolder(path, strArray2[0]) || !IsInsideFolder(currentDirectory, strArray2[0]))
+                                bNeedDownload = false;
+                                if (!IsInsideFolder(szLocalPatchDir, szCurrLine[0]) || !IsInsideFolder(szLocalPath, szCurrLine[0]))
                                 {
-                                    flag5 = true;
+                                    bNeedCreateNewFile = true;
                                     continue;
                                 }
                                 Thread.Sleep(25);
-                                this.UpdateLabelText("Requesting update " + strArray2[0] + " to Server");
-                                packet = clsMessageComposer.msgPatchFile(currentDirectory, strArray2[2], strArray2[0]);
-                                clsServiceDll.SendPacketToServer(packet, (uint)packet.Length);
-                                _id = 0;
-                                while (_id != 0xfb)
+                                this.UpdateLabelText("Requesting update " + szCurrLine[0] + " to Server");
+                                packetToSend = clsMessageComposer.msgPatchFile(szLocalPath, szCurrLine[2], szCurrLine[0]);
+                                clsServiceDll.SendPacketToServer(packetToSend, (uint)packetToSend.Length);
+                                bRet = 0;
+                                while (bRet != (int)MESSAGE.INCOMING_DATA)
                                 {
-                                    _id = clsMessageComposer.WaitForExpectedIncomingData(0xfb, ref byts);
-                                    if (_id == 0xfd)
+                                    bRet = clsMessageComposer.WaitForExpectedIncomingData((int)MESSAGE.INCOMING_DATA, ref subPacketBuffer);
+                                    if (bRet == (int)MESSAGE.DISCONNECT_PREPARE)
                                     {
                                         this.UpdateLabelText("Disconnected From LB");
                                         return;
                                     }
-                                    if (_id == 250)
+                                    if (bRet == (int)MESSAGE.REQUEST_TIME_OUT)
                                     {
                                         this.UpdateLabelText("Request Time Out...");
                                         return;
                                     }
-                                    if (_id == 0xf9)
+                                    if (bRet == (int)MESSAGE.DATA_INCOMING)
                                     {
-                                        num = BitConverter.ToUInt32(byts, 6);
-                                        this.SetValueProgressBar((int)num);
+                                        uint cbRawDataCount = BitConverter.ToUInt32(subPacketBuffer, 6);
+                                        this.SetValueProgressBar((int)cbRawDataCount);
                                     }
                                 }
-                                File.Delete(path + @"\" + strArray2[0]);
-                                if (!File.Exists(path + @"\" + strArray2[0]))
+                                File.Delete(szLocalPatchDir + @"\" + szCurrLine[0]);
+                                if (!File.Exists(szLocalPatchDir + @"\" + szCurrLine[0]))
                                 {
                                     Thread.Sleep(25);
                                     this.UpdateLabelText("copying file to local patch folder now...");
-                                    File.Copy(currentDirectory + @"\" + strArray2[0], path + @"\" + strArray2[0]);
-                                    File.Delete(currentDirectory + @"\" + strArray2[0]);
-                                    if (strArray2[1] == "Template")
+                                    File.Copy(szLocalPath + @"\" + szCurrLine[0], szLocalPatchDir + @"\" + szCurrLine[0]);
+                                    File.Delete(szLocalPath + @"\" + szCurrLine[0]);
+                                    if (szCurrLine[1] == "Template")
                                     {
                                         clsGlobalSetting.bTemplate = true;
                                     }
-                                    if (strArray2[0].IndexOf(".gz") != -1)
+                                    if (szCurrLine[0].IndexOf(".gz") != -1)
                                     {
                                         Thread.Sleep(25);
-                                        this.UpdateLabelText("extracting file " + strArray2[0]);
-                                        fileName = path + @"\" + strArray2[0];
-                                        clsMessageComposer.DecompressedGZFile(fileName, fileName.Remove(fileName.Length - 3, 3));
-                                        File.Delete(path + @"\" + strArray2[0]);
+                                        this.UpdateLabelText("extracting file " + szCurrLine[0]);
+                                        string szMergedFile = szLocalPatchDir + @"\" + szCurrLine[0];
+                                        clsMessageComposer.DecompressedGZFile(szMergedFile, szMergedFile.Remove(szMergedFile.Length - 3, 3));
+                                        File.Delete(szLocalPatchDir + @"\" + szCurrLine[0]);
                                     }
-                                    if (flag5)
+                                    if (bNeedCreateNewFile)
                                     {
-                                        strArray9 = File.ReadAllLines(path + @"\patch.dat");
-                                        strArray4 = new string[strArray9.Length + 1];
-                                        for (num4 = 0; num4 < strArray9.Length; num4++)
+                                        szPatcherFile = File.ReadAllLines(szLocalPatchDir + @"\patch.dat");
+                                        string[] szPatcherFiles = new string[szPatcherFile.Length + 1];
+                                        for (int x = 0; x < szPatcherFile.Length; x++)
                                         {
-                                            strArray4[num4] = strArray9[num4];
+                                            szPatcherFiles[x] = szPatcherFile[x];
                                         }
-                                        strArray4[strArray9.Length] = str8;
-                                        File.WriteAllLines(path + @"\patch.dat", strArray4);
+                                        szPatcherFiles[szPatcherFile.Length] = szCurr;
+                                        File.WriteAllLines(szLocalPatchDir + @"\patch.dat", szPatcherFiles);
                                     }
                                     else
                                     {
-                                        strArray5 = new string[strArray9.Length];
-                                        for (num5 = 0; num5 < strArray9.Length; num5++)
+                                        string[] szWrittenLine = new string[szPatcherFile.Length];
+                                        for (int j = 0; j < szPatcherFile.Length; j++)
                                         {
-                                            strArray5[num5] = strArray9[num5];
+                                            szWrittenLine[j] = szPatcherFile[j];
                                         }
-                                        strArray5[index] = str8;
-                                        File.WriteAllLines(path + @"\patch.dat", strArray5);
+                                        szWrittenLine[iLogLine] = szCurr;
+                                        File.WriteAllLines(szLocalPatchDir + @"\patch.dat", szWrittenLine);
                                     }
                                     Thread.Sleep(25);
-                                    path2 = strArray2[0].Replace(".gz", "");
-                                    if (path2 == "OLTPatcher.exe")
+                                    string szNewFileName = szCurrLine[0].Replace(".gz", "");
+                                    if (szNewFileName == "OLTPatcher.exe")
                                     {
-                                        this.UpdateLabelText("copying file " + path2);
-                                        File.Delete(path2);
-                                        if (!File.Exists(path2))
+                                        this.UpdateLabelText("copying file " + szNewFileName);
+                                        File.Delete(szNewFileName);
+                                        if (!File.Exists(szNewFileName))
                                         {
-                                            File.Copy(path + @"\" + strArray2[0].Replace(".gz", ""), path2);
-                                            File.Delete(path + @"\" + strArray2[0].Replace(".gz", ""));
+                                            File.Copy(szLocalPatchDir + @"\" + szCurrLine[0].Replace(".gz", ""), szNewFileName);
+                                            File.Delete(szLocalPatchDir + @"\" + szCurrLine[0].Replace(".gz", ""));
                                         }
                                     }
                                     else
                                     {
-                                        StreamWriter writer3 = new StreamWriter(currentDirectory + @"\patcher.txt", true);
-                                        writer3.BaseStream.Seek(0L, SeekOrigin.End);
-                                        writer3.WriteLine(str8);
-                                        writer3.Close();
+                                        StreamWriter PatcherLogStream = new StreamWriter(szLocalPath + @"\patcher.txt", true);
+                                        PatcherLogStream.BaseStream.Seek(0L, SeekOrigin.End);
+                                        PatcherLogStream.WriteLine(szCurr);
+                                        PatcherLogStream.Close();
                                     }
-                                    if (path2 == "OLTLauncher.exe")
+                                    if (szNewFileName == "OLTLauncher.exe")
                                     {
                                         this.bLauncherUpdate = true;
                                     }
-                                    if (path2 == "CommDLL.dll")
+                                    if (szNewFileName == "CommDLL.dll")
                                     {
                                         this.bCommDLLUpdate = true;
                                     }
-                                    if (path2 == "OLTLauncher.exe.config")
+                                    if (szNewFileName == "OLTLauncher.exe.config")
                                     {
                                         this.bConfigUpdate = true;
                                     }
                                 }
                             }
-                            flag5 = true;
+                            bNeedCreateNewFile = true;
                         }
-                        File.Delete(path + @"\patch.dat");
-                        File.Copy(currentDirectory + @"\patch.dat", path + @"\patch.dat");
+                        File.Delete(szLocalPatchDir + @"\patch.dat");
+                        File.Copy(szLocalPath + @"\patch.dat", szLocalPatchDir + @"\patch.dat");
                     }
                     else
                     {
@@ -386,100 +357,96 @@ namespace OLTLauncher
                         {
                             File.Delete("patcher.txt");
                         }
-                        reader = new StreamReader(currentDirectory + @"\patch.dat", false);
-                        strArray = File.ReadAllLines(currentDirectory + @"\patch.dat");
-                        string[] strArray10 = new string[strArray.Length];
-                        int num2 = 0;
-                        char[] chArray = new char[] { '|' };
-                        strArray6 = null;
+                        reader = new StreamReader(szLocalPath + @"\patch.dat", false);
+                        string[] dataFile = File.ReadAllLines(szLocalPath + @"\patch.dat");
+                        string[] dataPatcherFile = new string[dataFile.Length];
+                        int iPatcherLine = 0;
                         while (reader.Peek() > 0)
                         {
                             Thread.Sleep(25);
-                            str9 = reader.ReadLine();
-                            string[] strArray12 = str9.Split(chArray);
-                            if (strArray12.Length > 0)
+                            string szSrc = reader.ReadLine();
+                            string[] szSrcLine = szSrc.Split('|');
+                            if (szSrcLine.Length > 0)
                             {
-                                this.UpdateLabelText(strArray12[0]);
+                                this.UpdateLabelText(szSrcLine[0]);
                             }
                             else
                             {
-                                this.UpdateLabelText(str9);
+                                this.UpdateLabelText(szSrc);
                             }
-                            char[] chArray4 = new char[] { '=' };
-                            strArray7 = str9.Split(chArray4);
-                            if (strArray7.Length > 1)
+                            string[] szVersionLine = szSrc.Split('=');
+                            if (szVersionLine.Length > 1)
                             {
-                                strArray10[num2++] = strArray7[0] + '=' + "0";
-                                File.WriteAllLines(path + @"\patch.dat", strArray10);
+                                dataPatcherFile[iPatcherLine++] = szVersionLine[0] + "=0";
+                                File.WriteAllLines(szLocalPatchDir + @"\patch.dat", dataPatcherFile);
                                 continue;
                             }
-                            char[] chArray5 = new char[] { '|' };
-                            strArray6 = str9.Split(chArray5);
-                            if ((strArray6.Length > 0) && IsInsideFolder(path, strArray6[0]) && IsInsideFolder(currentDirectory, strArray6[0]))
+                            string[] szPatchFile = szSrc.Split('|');
+                            if ((szPatchFile.Length > 0) && IsInsideFolder(szLocalPatchDir, szPatchFile[0]) && IsInsideFolder(szLocalPath, szPatchFile[0]))
                             {
                                 Thread.Sleep(25);
-                                this.UpdateLabelText("Requesting update " + strArray6[0] + " to Server");
-                                packet = clsMessageComposer.msgPatchFile(currentDirectory, strArray6[2], strArray6[0]);
-                                clsServiceDll.SendPacketToServer(packet, (uint)packet.Length);
-                                _id = 0;
-                                while (_id != 0xfb)
+                                this.UpdateLabelText("Requesting update " + szPatchFile[0] + " to Server");
+                                packetToSend = clsMessageComposer.msgPatchFile(szLocalPath, szPatchFile[2], szPatchFile[0]);
+                                clsServiceDll.SendPacketToServer(packetToSend, (uint)packetToSend.Length);
+                                bRet = 0;
+                                while (bRet != (int)MESSAGE.INCOMING_DATA)
                                 {
-                                    _id = clsMessageComposer.WaitForExpectedIncomingData(0xfb, ref byts);
-                                    if (_id == 0xfd)
+                                    bRet = clsMessageComposer.WaitForExpectedIncomingData((int)MESSAGE.INCOMING_DATA, ref subPacketBuffer);
+                                    if (bRet == (int)MESSAGE.DISCONNECT_PREPARE)
                                     {
                                         this.UpdateLabelText("Disconnected From LB");
                                         return;
                                     }
-                                    if (_id == 250)
+                                    if (bRet == (int)MESSAGE.REQUEST_TIME_OUT)
                                     {
                                         this.UpdateLabelText("Request Time Out...");
                                         return;
                                     }
-                                    if (_id == 0xf9)
+                                    if (bRet == (int)MESSAGE.DATA_INCOMING)
                                     {
-                                        num = BitConverter.ToUInt32(byts, 6);
-                                        this.SetValueProgressBar((int)num);
+                                        uint cbRawDataCount = BitConverter.ToUInt32(subPacketBuffer, 6);
+                                        this.SetValueProgressBar((int)cbRawDataCount);
                                     }
                                 }
-                                File.Delete(path + @"\" + strArray6[0]);
-                                if (!File.Exists(path + @"\" + strArray6[0]))
+                                File.Delete(szLocalPatchDir + @"\" + szPatchFile[0]);
+                                if (!File.Exists(szLocalPatchDir + @"\" + szPatchFile[0]))
                                 {
                                     Thread.Sleep(25);
                                     this.UpdateLabelText("copying file to local patch folder now...");
-                                    File.Copy(currentDirectory + @"\" + strArray6[0], path + @"\" + strArray6[0]);
-                                    File.Delete(currentDirectory + @"\" + strArray6[0]);
-                                    if (strArray6[1] == "Template")
+                                    File.Copy(szLocalPath + @"\" + szPatchFile[0], szLocalPatchDir + @"\" + szPatchFile[0]);
+                                    File.Delete(szLocalPath + @"\" + szPatchFile[0]);
+                                    if (szPatchFile[1] == "Template")
                                     {
                                         clsGlobalSetting.bTemplate = true;
                                     }
-                                    if (strArray6[0].IndexOf(".gz") != -1)
+                                    if (szPatchFile[0].IndexOf(".gz") != -1)
                                     {
                                         Thread.Sleep(25);
-                                        this.UpdateLabelText("extracting file " + strArray6[0]);
-                                        fileName = path + @"\" + strArray6[0];
-                                        clsMessageComposer.DecompressedGZFile(fileName, fileName.Remove(fileName.Length - 3, 3));
-                                        File.Delete(path + @"\" + strArray6[0]);
+                                        this.UpdateLabelText("extracting file " + szPatchFile[0]);
+                                        string szMergedFile = szLocalPatchDir + @"\" + szPatchFile[0];
+                                        clsMessageComposer.DecompressedGZFile(szMergedFile, szMergedFile.Remove(szMergedFile.Length - 3, 3));
+                                        File.Delete(szLocalPatchDir + @"\" + szPatchFile[0]);
                                     }
-                                    strArray10[num2++] = str9;
-                                    File.WriteAllLines(path + @"\patch.dat", strArray10);
+                                    dataPatcherFile[iPatcherLine++] = szSrc;
+                                    File.WriteAllLines(szLocalPatchDir + @"\patch.dat", dataPatcherFile);
                                     Thread.Sleep(25);
-                                    str12 = strArray6[0].Replace(".gz", "");
-                                    if (str12 == "OLTPatcher.exe")
+                                    string szNewFileName = szPatchFile[0].Replace(".gz", "");
+                                    if (szNewFileName == "OLTPatcher.exe")
                                     {
-                                        this.UpdateLabelText("copying file " + str12);
-                                        File.Delete(str12);
-                                        if (!File.Exists(str12))
+                                        this.UpdateLabelText("copying file " + szNewFileName);
+                                        File.Delete(szNewFileName);
+                                        if (!File.Exists(szNewFileName))
                                         {
-                                            File.Copy(path + @"\" + strArray6[0].Replace(".gz", ""), str12);
-                                            File.Delete(path + @"\" + strArray6[0].Replace(".gz", ""));
+                                            File.Copy(szLocalPatchDir + @"\" + szPatchFile[0].Replace(".gz", ""), szNewFileName);
+                                            File.Delete(szLocalPatchDir + @"\" + szPatchFile[0].Replace(".gz", ""));
                                         }
                                     }
                                     else
                                     {
-                                        writer = new StreamWriter(currentDirectory + @"\patcher.txt", true);
-                                        writer.BaseStream.Seek(0L, SeekOrigin.End);
-                                        writer.WriteLine(str9);
-                                        writer.Close();
+                                        StreamWriter PatcherLogStream = new StreamWriter(szLocalPath + @"\patcher.txt", true);
+                                        PatcherLogStream.BaseStream.Seek(0L, SeekOrigin.End);
+                                        PatcherLogStream.WriteLine(szSrc);
+                                        PatcherLogStream.Close();
                                     }
                                 }
                             }
@@ -492,17 +459,16 @@ namespace OLTLauncher
                         this.bThereIsUpdate = true;
                     }
                 }
-                catch (Exception exception)
+                catch (Exception ex)
                 {
-                    string message = exception.Message;
                     if (reader != null)
                     {
                         reader.Close();
                     }
-                    this.UpdateLabelText(message);
+                    this.UpdateLabelText(ex.Message);
                     return;
                 }
-                if ((this.bLauncherUpdate || this.bCommDLLUpdate) || this.bConfigUpdate)
+                if (this.bLauncherUpdate || this.bCommDLLUpdate || this.bConfigUpdate)
                 {
                     Thread.Sleep(25);
                     this.UpdateLabelText("Updating files while Launcher will be restarted...");
@@ -510,22 +476,21 @@ namespace OLTLauncher
                     {
                         clsServiceDll.StopServices();
                         Thread.Sleep(750);
-                        moduleHandle = clsServiceDll.GetModuleHandle(@"Bin\CommDLL.dll");
+                        IntPtr moduleHandle = clsServiceDll.GetModuleHandle(@"Bin\CommDLL.dll");
                         clsServiceDll.FreeLibrary(moduleHandle);
                         Thread.Sleep(750);
                     }
-                    catch (Exception exception2)
+                    catch (Exception ex)
                     {
-                        str19 = exception2.Message;
-                        MessageBox.Show(str19);
+                        MessageBox.Show(ex.Message);
                     }
-                    base.Invoke(new MethodInvoker(base.Close));
+                    this.Invoke(new MethodInvoker(this.Close));
                 }
                 else if (this.bThereIsUpdate)
                 {
                     Thread.Sleep(25);
                     this.UpdateLabelText("Please wait while the system, writing updated files...");
-                    startInfo = new ProcessStartInfo();
+                    ProcessStartInfo startInfo = new ProcessStartInfo();
                     startInfo.FileName = "OLTPatcher.exe";
                     startInfo.WorkingDirectory = Environment.CurrentDirectory;
                     startInfo.Arguments = "NonLauncher";
@@ -536,16 +501,16 @@ namespace OLTLauncher
                 {
                     Thread.Sleep(25);
                     this.UpdateLabelText("Please wait while the system, writing updated files...");
-                    info2 = new ProcessStartInfo();
-                    info2.FileName = "OLTPatcher.exe";
-                    info2.WorkingDirectory = Environment.CurrentDirectory;
-                    info2.Arguments = "NonLauncher";
+                    ProcessStartInfo startInfo = new ProcessStartInfo();
+                    startInfo.FileName = "OLTPatcher.exe";
+                    startInfo.WorkingDirectory = Environment.CurrentDirectory;
+                    startInfo.Arguments = "NonLauncher";
                     Thread.Sleep(25);
-                    Process.Start(info2);
+                    Process.Start(startInfo);
                 }
                 Thread.Sleep(150);
                 this.bOkayStart = true;
-                base.BeginInvoke(new DelegateChangeEnabledControl(this.ChangeEnabledControlMethod));
+                this.BeginInvoke(new DelegateChangeEnabledControl(this.ChangeEnabledControlMethod));
                 this.UpdateLabelText("Application is updated, you may start the application now ...");
             }
         }
@@ -567,118 +532,104 @@ namespace OLTLauncher
         private void SubmitToServer()
         {
             ASCIIEncoding encoding = new ASCIIEncoding();
-            byte[] byts = null;
-            byte[] buffer2 = null;
-            byte _id;
-            byte num = Convert.ToByte(ConfigurationManager.AppSettings["SelectedConnection"]);
-            string strVersion = "MUmu";
-            if ((this.txtUserID.Text.Length < 1) || (this.txtPsw.Text.Length < 1))
+            byte[] packetToReceive = null;
+            byte bSrvSlot = Convert.ToByte(ConfigurationManager.AppSettings["SelectedConnection"]);
+            string szUserAppType = "MUmu";
+            if (this.txtUserID.Text.Length < 1 || this.txtPsw.Text.Length < 1)
             {
                 MessageBox.Show("User ID or Password can not be empty, please type your user id and password correctly");
             }
             else
             {
-                buffer2 = clsMessageComposer.msgLoginToLB(this.txtUserID.Text.Trim().Replace("'","\\'"), this.txtPsw.Text, strVersion, num);
-                clsServiceDll.SendPacketToServer(buffer2, (uint)buffer2.Length);
-                _id = clsMessageComposer.WaitForExpectedIncomingData(1, ref byts);
-                if (_id == 0xfd)
+                byte[] packetToSend = clsMessageComposer.msgLoginToLB(this.txtUserID.Text.Trim().Replace("'","\\'"), this.txtPsw.Text, szUserAppType, bSrvSlot);
+                clsServiceDll.SendPacketToServer(packetToSend, (uint)packetToSend.Length);
+                byte bRet = clsMessageComposer.WaitForExpectedIncomingData((int)MESSAGE.LOGIN_RESPONSE, ref packetToReceive);
+                if (bRet == (int)MESSAGE.DISCONNECT_PREPARE)
                 {
                     MessageBox.Show("Disconnected From LB");
-                    base.Close();
+                    this.Close();
                 }
-                else if (_id == 250)
+                else if (bRet == (int)MESSAGE.REQUEST_TIME_OUT)
                 {
                     MessageBox.Show("Request Time Out...");
-                    base.Close();
+                    this.Close();
                 }
                 else
                 {
-                    char ch = (char)byts[6];
-                    if (ch == '0')
+                    char cRet = (char)packetToReceive[6];
+                    if (cRet == '0')
                     {
                         MessageBox.Show("Failed Login");
                     }
                     else
                     {
-                        ch = (char)byts[7];
-                        if (ch == 'A')
+                        cRet = (char)packetToReceive[7];
+                        if (cRet == 'A')
                         {
                             MessageBox.Show("Failed Server (no server ready) ");
                         }
-                        else if (ch == 'B')
+                        else if (cRet == 'B')
                         {
                             MessageBox.Show("Wrong Password or User ID");
                         }
-                        else if (ch == 'C')
+                        else if (cRet == 'C')
                         {
                             MessageBox.Show("Already Connected");
                         }
-                        else if (ch == 'D')
+                        else if (cRet == 'D')
                         {
                             MessageBox.Show("Not Allow to Connect");
                         }
-                        else if (ch == 'E')
+                        else if (cRet == 'E')
                         {
                             MessageBox.Show("Please Try again");
                         }
-                        else if (ch == 'F')
+                        else if (cRet == 'F')
                         {
                             MessageBox.Show("Invalid client version");
                         }
-                        else if (ch == 'G')
+                        else if (cRet == 'G')
                         {
                             MessageBox.Show("Server in Maintenance");
                         }
-                        else if (ch == 'H')
+                        else if (cRet == 'H')
                         {
                             MessageBox.Show("Unregistered ip Address");
                         }
-                        else if (ch == 'I')
+                        else if (cRet == 'I')
                         {
                             MessageBox.Show("User ID is Locked");
                         }
-                        if (ch == '\0')
+                        if (cRet == (int)LOGIN_RESPONSE.LR_ACCEPT)
                         {
-                            string str = encoding.GetString(byts, 0x13, 0x10);
-                            str = str.Replace("\0", "");
-                            byte[] dst = new byte[4];
-                            Buffer.BlockCopy(byts, 0x23, dst, 0, dst.Length);
-                            Array.Reverse(dst);
-                            int num2 = BitConverter.ToInt32(dst, 0);
+                            string szDBLocation = encoding.GetString(packetToReceive, 19, 16);
+                            szDBLocation = szDBLocation.Replace("\0", "");
+                            byte[] btBuffTemp = new byte[4];
+                            Buffer.BlockCopy(packetToReceive, 35, btBuffTemp, 0, btBuffTemp.Length);
+                            Array.Reverse(btBuffTemp);
+                            int iBodyLen = BitConverter.ToInt32(btBuffTemp, 0);
                             try
                             {
-                                string str3;
-                                FileInfo info = new FileInfo("Session.txt");
-                                StreamWriter writer = info.CreateText();
+                                string szTemplate;
+                                FileInfo txtSessionFile = new FileInfo("Session.txt");
+                                StreamWriter SessionFileStream = txtSessionFile.CreateText();
                                 if (clsGlobalSetting.bTemplate)
                                 {
-                                    str3 = "1";
+                                    szTemplate = "1";
                                 }
                                 else
                                 {
-                                    str3 = "0";
+                                    szTemplate = "0";
                                 }
-                                string[] textArray1 = new string[12];
-                                textArray1[0] = "IPCONFIG|";
-                                textArray1[1] = str;
-                                textArray1[2] = "|";
-                                textArray1[3] = num2.ToString();
-                                textArray1[4] = "|1.01|";
-                                textArray1[5] = ConfigurationManager.AppSettings["SelectedConnection"];
-                                textArray1[6] = "|";
-                                textArray1[7] = this.txtUserID.Text.Trim().Replace("'", "\\'");
-                                textArray1[8] = "|";
-                                textArray1[9] = this.txtPsw.Text;
-                                textArray1[10] = "|";
-                                textArray1[11] = str3;
-                                string str2 = string.Concat(textArray1);
-                                writer.WriteLine(str2);
-                                writer.Close();
+                                string szIP = "IPCONFIG|" + szDBLocation + "|" + iBodyLen.ToString() + "|1.01|" +
+                                    ConfigurationManager.AppSettings["SelectedConnection"] + "|" +
+                                    this.txtUserID.Text.Trim().Replace("'", "\\'") + "|" + this.txtPsw.Text + "|" + szTemplate;
+                                SessionFileStream.WriteLine(szIP);
+                                SessionFileStream.Close();
                             }
-                            catch (Exception exception)
+                            catch (Exception ex)
                             {
-                                string message = exception.Message;
-                                MessageBox.Show(message);
+                                MessageBox.Show(ex.Message);
                             }
                             try
                             {
@@ -688,13 +639,12 @@ namespace OLTLauncher
                                 clsServiceDll.FreeLibrary(moduleHandle);
                                 Thread.Sleep(750);
                             }
-                            catch (Exception exception2)
+                            catch (Exception ex)
                             {
-                                string str5 = exception2.Message;
-                                MessageBox.Show(str5);
+                                MessageBox.Show(ex.Message);
                             }
                             this.bAppStarted = true;
-                            base.Close();
+                            this.Close();
                         }
                     }
                 }
@@ -706,7 +656,7 @@ namespace OLTLauncher
             if (this._UpdateThread != null)
             {
                 this._UpdateThread.Abort();
-                if ((this.bLauncherUpdate || this.bCommDLLUpdate) || this.bConfigUpdate)
+                if (this.bLauncherUpdate || this.bCommDLLUpdate || this.bConfigUpdate)
                 {
                     ProcessStartInfo startInfo = new ProcessStartInfo();
                     startInfo.FileName = "OLTPatcher.exe";
@@ -716,9 +666,9 @@ namespace OLTLauncher
                 }
                 if (this.bAppStarted)
                 {
-                    string fullPath = @"Bin\\Main.exe";
-                    System.Diagnostics.Process process = new System.Diagnostics.Process();
-                    process.StartInfo.FileName = fullPath;
+                    string szExeDir = @"Bin\Main.exe";
+                    Process process = new Process();
+                    process.StartInfo.FileName = szExeDir;
                     process.Start();
                 }
             }
@@ -726,7 +676,7 @@ namespace OLTLauncher
 
         private void frmLauncher_MU_MouseClick(object sender, MouseEventArgs e)
         {
-            if (((e.X >= 0x180) && (e.X <= 460)) && ((e.Y >= 0xa5) && (e.Y <= 190)))
+            if (e.X >= 384 && e.X <= 460 && e.Y >= 165 && e.Y <= 190)
             {
                 if (this.bOkayStart)
                 {
@@ -737,7 +687,7 @@ namespace OLTLauncher
                     MessageBox.Show("Application Not Ready !");
                 }
             }
-            if (((e.X >= 0x1d1) && (e.X <= 490)) && ((e.Y >= 0xa5) && (e.Y <= 190)))
+            if (e.X >= 465 && e.X <= 490 && e.Y >= 165 && e.Y <= 190)
             {
                 frmSettings settings = new frmSettings();
                 DialogResult result = settings.ShowDialog();
@@ -752,8 +702,8 @@ namespace OLTLauncher
                     clsServiceDll.StopServices();
 
                     clsGlobalSetting.SetSzIpAddress(ConfigurationManager.AppSettings["SelectedConnection"],
-                ref this.szIPAddress,        ref this.iPort,
-                ref this.szIPAddressBackup, ref this.iPortBackup);
+                        ref this.szIPAddress, ref this.iPort,
+                        ref this.szIPAddressBackup, ref this.iPortBackup);
 
                     Thread.Sleep(500);
                     this.UpdateLabelText("Restarting Server...");
@@ -763,12 +713,12 @@ namespace OLTLauncher
                     this._UpdateThread.Start();
                 }
             }
-            if (((e.X >= 500) && (e.X <= 0x20d)) && ((e.Y >= 0xa5) && (e.Y <= 190)))
+            if (e.X >= 500 && e.X <= 525 && e.Y >= 165 && e.Y <= 190)
             {
-                DialogResult result2 = MessageBox.Show("Do you want to quit ?", "CONFIRMATION", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
-                if (result2 == DialogResult.Yes)
+                DialogResult result = MessageBox.Show("Do you want to quit ?", "CONFIRMATION", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation);
+                if (result == DialogResult.Yes)
                 {
-                    base.Close();
+                    this.Close();
                 }
             }
         }
@@ -790,79 +740,75 @@ namespace OLTLauncher
 
         private int CalculateTotalSize()
         {
-            string currentDirectory = Directory.GetCurrentDirectory();
-            string[] strArray;
-            string[] strArray3 = File.ReadAllLines(currentDirectory + @"\patch.dat");
-            int num = 0;
-            if (File.Exists(currentDirectory + @"\Patch\patch.dat"))
+            string szCurrDirectory = Directory.GetCurrentDirectory();
+            string[] szCurrLine;
+            string[] szLogFile = File.ReadAllLines(szCurrDirectory + @"\patch.dat");
+            int iTotalSize = 0;
+            if (File.Exists(szCurrDirectory + @"\Patch\patch.dat"))
             {
-                string[] strArray4 = null;
-                string[] strArray5 = File.ReadAllLines(currentDirectory + @"\Patch\patch.dat");
-                int index = 0;
-                bool flag = false;
-                bool flag2 = false;
-                for (int i = 0; i < strArray3.Length; i++)
+                string[] szReadLine = null;
+                string[] szPatcherFile = File.ReadAllLines(szCurrDirectory + @"\Patch\patch.dat");
+                int iLogLine = 0;
+                bool bVersionChanged = false;
+                bool bFileListed = false;
+                for (int i = 0; i < szLogFile.Length; i++)
                 {
-                    strArray = strArray3[i].Split('|');
-                    if (!flag)
+                    szCurrLine = szLogFile[i].Split('|');
+                    if (!bVersionChanged)
                     {
-                        string str = strArray5[index];
-                        char[] separator = new char[] { '=' };
-                        strArray = strArray3[i].Split(separator);
-                        char[] chArray2 = new char[] { '=' };
-                        strArray4 = str.Split(chArray2);
-                        if (strArray.Length > 1 && strArray4.Length > 1)
+                        string szPatch = szPatcherFile[iLogLine];
+                        szCurrLine = szLogFile[i].Split('=');
+                        szReadLine = szPatch.Split('=');
+                        if (szCurrLine.Length > 1 && szReadLine.Length > 1)
                         {
-                            if (strArray[1] != strArray4[1])
+                            if (szCurrLine[1] != szReadLine[1])
                             {
-                                flag = true;
+                                bVersionChanged = true;
                                 continue;
                             }
-                            return num;
+                            return iTotalSize;
                         }
                     }
-                    for (int j = 1; j < strArray5.Length; j++)
+                    for (int j = 1; j < szPatcherFile.Length; j++)
                     {
-                        string str2 = strArray5[j];
-                        char[] chArray3 = new char[] { '|' };
-                        strArray4 = str2.Split(chArray3);
-                        char[] chArray4 = new char[] { '|' };
-                        strArray = strArray3[i].Split(chArray4);
+                        string szLog = szPatcherFile[j];
+                        szReadLine = szLog.Split('|');
+                        szCurrLine = szLogFile[i].Split('|');
 
-                        if (strArray4[0] == "")
+                        if (szReadLine[0] == "")
                         {
-                            flag2 = false;
+                            bFileListed = false;
                             break;
                         }
-                        if (strArray[0] == strArray4[0])
+                        if (szCurrLine[0] == szReadLine[0])
                         {
-                            if (strArray[3] != strArray4[3])
+                            if (szCurrLine[3] != szReadLine[3])
                             {
-                                num += int.Parse(strArray[4]);
+                                iTotalSize += int.Parse(szCurrLine[4]);
                             }
-                            flag2 = true;
+                            bFileListed = true;
                             break;
                         }
                     }
-                    if (flag2)
+                    if (bFileListed)
                     {
-                        flag2 = false;
+                        bFileListed = false;
                     }
                     else
                     {
-                        num += int.Parse(strArray[4]);
+                        iTotalSize += int.Parse(szCurrLine[4]);
                     }
                 }
             }
             else
             {
-                for (int k = 1; k < strArray3.Length; k++)
+                for (int k = 1; k < szLogFile.Length; k++)
                 {
-                    strArray = strArray3[k].Split('|');
-                    num += int.Parse(strArray[4]);
+                    szCurrLine = szLogFile[k].Split('|');
+                    iTotalSize += int.Parse(szCurrLine[4]);
                 }
             }
-            return num;
+            return iTotalSize;
         }
 
         protected override void Dispose(bool disposing)
@@ -881,54 +827,54 @@ namespace OLTLauncher
             this.txtPsw = new TextBox();
             this.progressBar1 = new ProgressBar();
             this.label1 = new Label();
-            base.SuspendLayout();
+            this.SuspendLayout();
             this.txtUserID.CharacterCasing = CharacterCasing.Upper;
             this.txtUserID.Font = new Font("Microsoft Sans Serif", 10.75f, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.txtUserID.Location = new Point(0x180, 0x62);
-            this.txtUserID.MaxLength = 0x14;
+            this.txtUserID.Location = new Point(384, 98);
+            this.txtUserID.MaxLength = 20;
             this.txtUserID.Name = "txtUserID";
-            this.txtUserID.Size = new Size(0xdb, 0x18);
+            this.txtUserID.Size = new Size(219, 24);
             this.txtUserID.TabIndex = 0;
             this.txtPsw.Font = new Font("Microsoft Sans Serif", 10.75f, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.txtPsw.Location = new Point(0x180, 0x85);
+            this.txtPsw.Location = new Point(384, 133);
             this.txtPsw.MaxLength = 20;
             this.txtPsw.Name = "txtPsw";
             this.txtPsw.PasswordChar = '*';
-            this.txtPsw.Size = new Size(0xdb, 0x18);
+            this.txtPsw.Size = new Size(219, 24);
             this.txtPsw.TabIndex = 1;
             this.txtPsw.KeyDown += new KeyEventHandler(this.txtPsw_KeyDown);
-            this.progressBar1.Location = new Point(0x102, 0xd9);
+            this.progressBar1.Location = new Point(258, 217);
             this.progressBar1.Name = "progressBar1";
-            this.progressBar1.Size = new Size(0x165, 5);
+            this.progressBar1.Size = new Size(357, 5);
             this.progressBar1.TabIndex = 3;
             this.label1.AutoSize = true;
             this.label1.Font = new Font("Microsoft Sans Serif", 6.25f, FontStyle.Regular, GraphicsUnit.Point, 0);
-            this.label1.Location = new Point(0x101, 0xcb);
+            this.label1.Location = new Point(257, 203);
             this.label1.Name = "label1";
-            this.label1.Size = new Size(0x61, 0x0c);
+            this.label1.Size = new Size(97, 12);
             this.label1.TabIndex = 2;
             this.label1.Text = "Application Not Ready";
-            base.AutoScaleDimensions = new SizeF(6f, 13f);
-            base.AutoScaleMode = AutoScaleMode.Font;
+            this.AutoScaleDimensions = new SizeF(6f, 13f);
+            this.AutoScaleMode = AutoScaleMode.Font;
             this.BackColor = Color.White;
             this.BackgroundImage = OLTLauncher.Properties.Resources.Belbebex_1;
             this.BackgroundImageLayout = ImageLayout.None;
-            base.ClientSize = new Size(0x293, 0xf4);
-            base.Controls.Add(this.progressBar1);
-            base.Controls.Add(this.label1);
-            base.Controls.Add(this.txtUserID);
-            base.Controls.Add(this.txtPsw);
+            this.ClientSize = new Size(659, 244);
+            this.Controls.Add(this.progressBar1);
+            this.Controls.Add(this.label1);
+            this.Controls.Add(this.txtUserID);
+            this.Controls.Add(this.txtPsw);
             this.DoubleBuffered = true;
-            base.FormBorderStyle = FormBorderStyle.None;
-            base.Icon = resources.GetObject("$this.Icon") as Icon;
-            base.Name = "frmLauncher_MU";
-            base.StartPosition = FormStartPosition.CenterScreen;
+            this.FormBorderStyle = FormBorderStyle.None;
+            this.Icon = resources.GetObject("$this.Icon") as Icon;
+            this.Name = "frmLauncher_MU";
+            this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Ixnevex Online Launcher";
             this.TransparencyKey = Color.FromArgb(200, 180, 180);
-            base.MouseClick += new MouseEventHandler(this.frmLauncher_MU_MouseClick);
-            base.FormClosing += new FormClosingEventHandler(this.frmLauncher_MU_FormClosing);
-            base.ResumeLayout(false);
-            base.PerformLayout();
+            this.MouseClick += new MouseEventHandler(this.frmLauncher_MU_MouseClick);
+            this.FormClosing += new FormClosingEventHandler(this.frmLauncher_MU_FormClosing);
+            this.ResumeLayout(false);
+            this.PerformLayout();
         }
 
         public delegate void DelegateChangeEnabledControl();
