@@ -117,7 +117,6 @@ namespace OLTLauncher
 			Thread.Sleep(25);
 			UpdateLabelText("Login Success, checking for new update now ... ");	
 		
-			//Step 1	
 			szLocalPath = Environment.CurrentDirectory;
 			if(szLocalPath.Length > 64)
 			{
@@ -151,7 +150,6 @@ namespace OLTLauncher
 				}
 			}
 
-			//Step 2		
 			// local patch directory
 			string szLocalDataDir;
 			string szLocalBinDir;
@@ -195,13 +193,12 @@ namespace OLTLauncher
 			}
 			catch(Exception ex)
 			{
-				string szMsg = ex.Message;
-				UpdateLabelText(szMsg);
+				UpdateLabelText(ex.Message);
 				return;
 			}
 
 			InitProgressBar(0, CalculateTotalSize(), 0);
-			StreamReader FileStream = null;
+			StreamReader reader = null;
 			
 			try
 			{
@@ -210,14 +207,14 @@ namespace OLTLauncher
 				{
 					if(File.Exists("patcher.txt"))
 						File.Delete("patcher.txt");
-					FileStream = new StreamReader(szLocalPath+@"\patch.dat",false);
+					reader = new StreamReader(szLocalPath+@"\patch.dat",false);
 					string[] dataFile = File.ReadAllLines(szLocalPath + @"\patch.dat");
 					string[] dataPatcherFile = new string[dataFile.Length];
 					int iPatcherLine = 0;
-					while(FileStream.Peek()>0)
+					while(reader.Peek()>0)
 					{
 						Thread.Sleep(25);
-						string szSrc = FileStream.ReadLine();
+						string szSrc = reader.ReadLine();
 						szFileName = szSrc.Split('|')[0];
 						UpdateLabelText(szFileName);
 						szPatchFile = szSrc.Split('=');
@@ -311,7 +308,7 @@ namespace OLTLauncher
 						}
 					}
 
-					FileStream.Close();
+					reader.Close();
 					Thread.Sleep(25);
 					bLauncherUpdate = true;
 					bCommDLLUpdate = true;
@@ -504,10 +501,9 @@ namespace OLTLauncher
 			}
 			catch(Exception ex)
 			{
-				string szMsg = ex.Message;
-				if(FileStream != null)
-					FileStream.Close();
-				UpdateLabelText(szMsg);
+				if(reader != null)
+					reader.Close();
+				UpdateLabelText(ex.Message);
 				return;
 			}
 
@@ -519,15 +515,13 @@ namespace OLTLauncher
 				{	
 					clsServiceDll.StopServices();
 					Thread.Sleep(750);				
-					IntPtr module;
-					module = clsServiceDll.GetModuleHandle("Bin\\CommDLL.dll");
+					IntPtr module = clsServiceDll.GetModuleHandle("Bin\\CommDLL.dll");
 					clsServiceDll.FreeLibrary(module);
 					Thread.Sleep(750);
 				}
 				catch(Exception ex)
 				{
-					string szMsg = ex.Message;
-					MessageBox.Show(szMsg);
+					MessageBox.Show(ex.Message);
 				}
 				Invoke(new MethodInvoker(Close));
 			}
@@ -629,10 +623,10 @@ namespace OLTLauncher
 			String szDBLocation = encoding.GetString(packetToReceive,  19, 16);
 			szDBLocation = szDBLocation.Replace("\0", "");
 
-			Byte[] szBuffTemp = new Byte[4];
-			System.Buffer.BlockCopy(packetToReceive,35,szBuffTemp,0, szBuffTemp.Length);
-			Array.Reverse(szBuffTemp);
-			int iBodyLen = BitConverter.ToInt32(szBuffTemp,  0);
+			Byte[] btBuffTemp = new Byte[4];
+			System.Buffer.BlockCopy(packetToReceive,35,btBuffTemp,0, btBuffTemp.Length);
+			Array.Reverse(btBuffTemp);
+			int iBodyLen = BitConverter.ToInt32(btBuffTemp,  0);
 				
 			try
 			{
@@ -663,23 +657,20 @@ namespace OLTLauncher
 			}
 			catch(Exception ex)
 			{
-				string szMsg = ex.Message;
-				MessageBox.Show(szMsg);
+				MessageBox.Show(ex.Message);
 			}
 
 			try
 			{				
 				clsServiceDll.StopServices();
 				Thread.Sleep(750);				
-				IntPtr module;
-				module = clsServiceDll.GetModuleHandle("Bin\\CommDLL.dll");
+				IntPtr module = clsServiceDll.GetModuleHandle("Bin\\CommDLL.dll");
 				clsServiceDll.FreeLibrary(module);
 				Thread.Sleep(750);
 			}
 			catch(Exception ex)
 			{
-				string szMsg = ex.Message;
-				MessageBox.Show(szMsg);
+				MessageBox.Show(ex.Message);
 			}
 
 			this.bAppStarted = true;
@@ -702,7 +693,7 @@ namespace OLTLauncher
 				}
 				if(this.bAppStarted)
 				{
-					string szExeDir = @"Bin\\Main.exe";
+					string szExeDir = @"Bin\Main.exe";
 					Process p = new Process();
 					p.StartInfo.FileName = szExeDir;
 					p.Start();		
@@ -898,14 +889,14 @@ namespace OLTLauncher
 						{
 							bNeedCreateNewFile = false;
 							if(szCurrLine[3] != szReadLine[3])
-								iTotalSize += (int.Parse(szCurrLine[4]));
+								iTotalSize += int.Parse(szCurrLine[4]);
 							break;
 						}
 					}
 					
 					if(bNeedCreateNewFile)// new file
 					{
-						iTotalSize += (int.Parse(szCurrLine[4]));
+						iTotalSize += int.Parse(szCurrLine[4]);
 					}
 					bNeedCreateNewFile = true;
 				}
@@ -917,7 +908,7 @@ namespace OLTLauncher
 					string szCurr = szLogFile[i];
 					szCurrLine = szCurr.Split('|');
 
-					iTotalSize += (int.Parse(szCurrLine[4]));
+					iTotalSize += int.Parse(szCurrLine[4]);
 				}
 			}
 			return iTotalSize;
